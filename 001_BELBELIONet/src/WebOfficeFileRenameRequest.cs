@@ -1,0 +1,14 @@
+using System;
+
+namespace BELBELIO.Net
+{
+    public class WebOfficeFileRenameRequest : FileRenameRequest
+    {
+        public override string subPath()
+        {
+            // This prefixes the base rename path with "/weboffice".
+            string path = String.Format("/weboffice{0}", base.subPath());
+            return path;
+        }
+    }
+}

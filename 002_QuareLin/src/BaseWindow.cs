@@ -1,0 +1,62 @@
+using System.Windows;
+using System.Windows.Controls;
+
+using BELBELIO.Common;
+using BELBELIO.Net;
+
+namespace QuareLin
+{
+    /// <summary>
+    /// Base window that closes itself when the HTTP layer signals the session ended.
+    /// </summary>
+    public class BaseWindow : Window
+    {
+        protected bool _forceClose = false;
+
+        public BaseWindow()
+        {
+            // This subscribes to a static event that keeps the window reachable, so the finalizer
+            // unsubscribe cannot run while the subscription stands.
+            HttpClient.sessionHandler += SessionCompleted;
+        }
+
+        ~BaseWindow()
+        {
+            HttpClient.sessionHandler -= SessionCompleted;
+        }
+
+        public void SessionCompleted(object sender, HttpClient.SessionEventArgs args)
+        {
+            // Flag is set before Close so Closing handlers can tell a forced close from a user
+            // one.
+            _forceClose = true;
+            Close();
+        }
+
+        /// <summary>
+        /// Login windows return at once. Otherwise the local session state is cleared and login is
+        /// shown, once only, before logout is requested.
+        /// </summary>
+        public void SessionInitialized(string newLoginId = null)
+        {
+            if (this is LoginWindow)
+                return;
+
+            // 기존 세션을 종료 후 로그인화면을 띄운다.
+            if (WindowUtils.IsWindowOpen<LoginWindow>("") == false)
+            {
+                SharedMemData.instance.unlockedFolders.Clear();
+                SharedObject.instance.CurrentSession = null;
+                SharedObject.instance.CurrentUser = null;
+
+                LoginWindow.OpenLoginView(true, newLoginId);
+
+                // SessionCompleted runs on success and failure alike, so windows close whatever
+                // the logout result.
+                UserAuthRequest.requestLogout(
+                    (response) => { response.isSuccess(); SessionCompleted(null, null); },
+                    (failure) => { SessionCompleted(null, null); });
+            }
+        }
+    }
+}

@@ -1,0 +1,27 @@
+using System.Windows;
+using System.Windows.Controls;
+using QuareLin;
+using BELBELIO.Common;
+
+namespace QuareLin
+{
+    /// <summary>
+    /// TestExplorer.xaml에 대한 상호 작용 논리
+    /// </summary>
+    public partial class TestExplorer : BaseWindow
+    {
+        public TestExplorer()
+        {
+            InitializeComponent();
+            remoteExplorerView.init(BELBELIO.Common.BrowseLocation.Remote, "");
+            localExplorerView.init(BELBELIO.Common.BrowseLocation.Local, "");
+            // The adorners are attached once the window has its Win32 handle (SourceInitialized),
+            // not in the constructor.
+            SourceInitialized += (x, y) =>
+            {
+                remoteExplorerView.initAdorner(this);
+                localExplorerView.initAdorner(this);
+            };
+        }
+    }
+}
