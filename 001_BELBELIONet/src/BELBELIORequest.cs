@@ -19,7 +19,8 @@ namespace BELBELIO.Net
         {
             get,
             post,
-            delete
+            delete,
+            put
         }
 
         public abstract string subPath();
@@ -45,6 +46,13 @@ namespace BELBELIO.Net
         {
             var client = new HttpClient();
             client.requestDelete(this, successHandler, failedHandler, additionalHeaders);
+        }
+
+        protected void requestPut<Response>(Action<Response> successHandler,
+        Action<string> failedHandler, Dictionary<string, string> additionalHeaders = null) where Response : BELBELIOResponse
+        {
+            var client = new HttpClient();
+            client.requestPut(this, successHandler, failedHandler, additionalHeaders);
         }
 
         protected Response requestPostSync<Response>(Dictionary<string, string> additionalHeaders = null) where Response : BELBELIOResponse
@@ -81,6 +89,9 @@ namespace BELBELIO.Net
                     break;
                 case Method.delete:
                     this.requestDelete<Response>(successHandler, failedHandler, additionalHeaders);
+                    break;
+                case Method.put:
+                    this.requestPut<Response>(successHandler, failedHandler, additionalHeaders);
                     break;
             }
         }

@@ -35,7 +35,7 @@ namespace BELBELIO.Net
             return lockPath;
         }
 
-        public void reques(Action<FileLockResponse> successHandler, Action<string> failedHandler) {
+        public void request(Action<FileLockResponse> successHandler, Action<string> failedHandler) {
             // read is sent as GET and the other three as PUT.
             base.request(requestType == RequestType.read ? Method.get : Method.put, successHandler, failedHandler);
         }

@@ -4,6 +4,7 @@ using System.Net;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
+using BELBELIO.Common;
 namespace BELBELIO.Net
 {
     public class FileUploader

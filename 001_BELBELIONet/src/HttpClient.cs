@@ -22,7 +22,7 @@ namespace BELBELIO.Net
     public class HttpClient
     {
         // Settings
-        private Uri baseUri = new Uri("https://openapi.filehost.example");
+        private Uri baseUri = new Uri(Constants.requestBaseUrl);
         static string contentType = "application/json;charset=utf-8";
 
         /// <summary>
@@ -471,10 +471,18 @@ namespace BELBELIO.Net
         }
 
         /// <summary>
+        /// Async PUT, sent and handled as requestDelete is.
+        /// </summary>
+        public void requestPut<Response>(BELBELIORequest request, Action<Response> successHandler = null, Action<string> failedHandler = null, Dictionary<string, string> additionalHeaders = null) where Response : BELBELIOResponse
+        {
+            requestDelete(request, successHandler, failedHandler, additionalHeaders, "PUT");
+        }
+
+        /// <summary>
         /// Async DELETE. Unlike requestPost, it never raises sessionHandler, and a start-up
         /// exception is not caught here.
         /// </summary>
-        public void requestDelete<Response>(BELBELIORequest request, Action<Response> successHandler = null, Action<string> failedHandler = null, Dictionary<string, string> additionalHeaders = null) where Response : BELBELIOResponse
+        public void requestDelete<Response>(BELBELIORequest request, Action<Response> successHandler = null, Action<string> failedHandler = null, Dictionary<string, string> additionalHeaders = null, string method = "DELETE") where Response : BELBELIOResponse
         {
             string postblock = request.toJson();
             byte[] data = System.Text.Encoding.UTF8.GetBytes(postblock);
@@ -484,7 +492,7 @@ namespace BELBELIO.Net
 
             var uri = new Uri(baseUri, request.subPath());
 
-            Logging.logMessage(String.Format("Delete url : {0}", uri.ToString()), LogLevel.DEBUG);
+            Logging.logMessage(String.Format("{0} url : {1}", method, uri.ToString()), LogLevel.DEBUG);
             Logging.logMessage(String.Format("Delete Header : {0}", String.Join(", ", client.Headers.AllKeys)), LogLevel.DEBUG);
 
             client.UploadDataCompleted += (object sender, UploadDataCompletedEventArgs e) =>
@@ -562,8 +570,8 @@ namespace BELBELIO.Net
 
             startClient(client);
 
-            // WebClient sends the body with the DELETE method.
-            client.UploadDataAsync(uri, "DELETE", data);
+            // WebClient sends the body with the DELETE (or PUT) method.
+            client.UploadDataAsync(uri, method, data);
         }
 
         /// <summary>
