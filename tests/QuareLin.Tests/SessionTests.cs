@@ -1,0 +1,97 @@
+using System.Collections.Generic;
+using System.Net;
+using BELBELIO.Common;
+using BELBELIO.Net;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace QuareLin.Tests
+{
+    [Collection("server")]
+    public class SessionTests
+    {
+        [Fact]
+        public void LoginKeepsTheSessionAndLogoutEndsIt()
+        {
+            Session session = Api.LogIn();
+            Assert.Equal("Kim Minsu", session.nm);
+            Assert.False(session.isGuest());
+            Api.Ok<BELBELIOResponse>(new UserRequest().request);
+            Assert.Equal("Kim Minsu", Api.Ok<UserIdsResponse>(new UserIdsRequest().request).user.name);
+
+            // session.userId is the id the server writes as encOwnerId.
+            Assert.Equal(session.userId, Api.List(FolderType.MyFolderAll).Find(i => i.name == "Locked").encOwnerId);
+
+            Api.Ok<BELBELIOResponse>(UserAuthRequest.requestLogout);
+            Assert.Null(SharedObject.instance.CurrentSession);
+            SharedObject.instance.CurrentSession = session;
+            Api.Fails<BELBELIOResponse>("11004", new UserRequest().request);
+        }
+
+        [Fact]
+        public void SyncCallAfterLogoutRaisesSessionHandler()
+        {
+            Session session = Api.LogIn();
+            Api.Ok<BELBELIOResponse>(UserAuthRequest.requestLogout);
+            SharedObject.instance.CurrentSession = session;
+
+            var raised = new List<HttpClient.SessionFailed>();
+            System.EventHandler<HttpClient.SessionEventArgs> handler = (s, e) => raised.Add(e.failed);
+            HttpClient.sessionHandler += handler;
+            try
+            {
+                Assert.Equal("11004", new ItemsRequest { folderType = FolderType.MyFolderAll }.requestSync().code);
+            }
+            finally
+            {
+                HttpClient.sessionHandler -= handler;
+            }
+            Assert.Equal(HttpClient.SessionFailed.notExist, Assert.Single(raised));
+        }
+
+        [Fact]
+        public void WrongPasswordAnswersALoginCode()
+        {
+            SharedObject.instance.CurrentSession = null;
+            Api.Fails<UserAuthResponse>("32020", (ok, fail) => UserAuthRequest.requestLogin("kim", "nope", ok, fail));
+            Assert.Null(SharedObject.instance.CurrentSession);
+        }
+
+        [Fact]
+        public void RequestWithoutSessionAnswersSessionCode()
+        {
+            SharedObject.instance.CurrentSession = null;
+            Api.Fails<ItemsResponse>("11004", new ItemsRequest { folderType = FolderType.Trash }.request);
+        }
+
+        [Fact]
+        public void UsersAreFoundAndPasswordChangeIsDelayed()
+        {
+            Assert.Equal("Y", Api.Answer<UserAuthResponse>((ok, fail) => { SharedObject.instance.CurrentSession = null; UserAuthRequest.requestLogin("lee", "lee-pass", ok, fail); }).passwordChangeYn);
+            string leeId = SharedObject.instance.CurrentSession.userId;
+            Api.Ok<BELBELIOResponse>(new UserPasswordChangeDelayRequest().request);
+
+            Api.LogIn("kim");
+            Api.Ok<BELBELIOResponse>(new SearchUserRequest { id = "lee" }.request);
+            Api.Fails<BELBELIOResponse>("38004", new SearchUserRequest { id = "nobody" }.request);
+            var info = Api.Ok<ShareSearchUserInfoResponse>(new ShareSearchUserInfoRequest { id = "lee" }.request);
+            Assert.Equal(leeId, info.encOwnerId);
+            Assert.Equal("Lee Jiwon", info.nm);
+
+            Assert.Equal("N", Api.Answer<UserAuthResponse>((ok, fail) => { SharedObject.instance.CurrentSession = null; UserAuthRequest.requestLogin("lee", "lee-pass", ok, fail); }).passwordChangeYn);
+        }
+
+        [Fact]
+        public void UpdateFeedAnswersTheShapeTheLoginWindowParses()
+        {
+            using (var client = new WebClient())
+            {
+                var info = JObject.Parse(client.DownloadString(Constants.requestBaseUrl + "/adapter/version"))["adpterInfo"];
+                Assert.Equal("1.0.0.0", (string)info["version"]);
+                Assert.Equal("N", (string)info["mandatory"]);
+                Assert.StartsWith("https://", (string)info["url"]);
+                Assert.NotNull((string)info["changelog"]);
+            }
+        }
+    }
+}
