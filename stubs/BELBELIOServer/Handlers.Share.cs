@@ -67,7 +67,7 @@ namespace BELBELIOServer
                     folderCnrs = new
                     {
                         folderManagementNumber = n.id, folderCommonOwnershipManagementNumber = commonNo,
-                        folderCnrsRoles = roles.Select(r => new { folderCnrsManageNo = commonNo, usid = c.user.no, cnrsAuthorCode = r, register = n.owner.no, updusr = n.owner.no, registDt = Store.Date(root.created), updtDt = Store.Date(root.updated) }).ToList()
+                        folderCnrsRoles = roles.Select(r => new { folderCnrsManageNo = commonNo, usid = c.user.no, cnrsAuthorCode = r, register = n.owner.no }).ToList()
                     }
                 }
             };
@@ -128,7 +128,7 @@ namespace BELBELIOServer
                 rows.AddRange(user.Value.Select(code => new
                 {
                     folderCnrsManageNo = root.id.ToString(), usid = user.Key.no.ToString(), nm = user.Key.name, loginId = user.Key.id, cnrsAuthorCode = code,
-                    register = root.owner.no.ToString(), updusr = root.owner.no.ToString(), registDt = Store.Date(root.created), updtDt = Store.Date(root.updated), encOwnerId = user.Key.encId
+                    register = root.owner.no.ToString(), encOwnerId = user.Key.encId
                 }));
             return new { folderManageNo = n.id, folderCnrsUserRole = rows };
         }

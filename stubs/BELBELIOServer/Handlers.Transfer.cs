@@ -23,10 +23,8 @@ namespace BELBELIOServer
         {
             return new
             {
-                fileOwnerId = n.owner.no, fileEncOwnerId = n.owner.encId, fileSize = n.size, register = n.owner.no, fileManagementNumber = n.id,
-                folderManagementNumber = n.parent.id, fileName = n.name, fileType = "F", downloadCount = 0, fileStatusCode = "ST10",
-                versionManagementAlternative = "N", registDate = Store.Date(n.created), updateDate = Store.Date(n.updated), encryptAlternative = "N",
-                fileStoreCourse = "", fileHashcodeValue = Hash(n.data), fileVersion = n.version, targetFileName = n.name
+                fileEncOwnerId = n.owner.encId, fileSize = n.size, fileManagementNumber = n.id, folderManagementNumber = n.parent.id, fileName = n.name,
+                versionManagementAlternative = "N", fileHashcodeValue = Hash(n.data), fileVersion = n.version, registDate = Store.Date(n.created)
             };
         }
 
@@ -56,9 +54,8 @@ namespace BELBELIOServer
                 file = existing == null ? null : FileInfo(existing),
                 fileUploadOpert = new
                 {
-                    fileSize = size, fileServerSetId = 1, uploadUrl = c.baseUrl + "/fileserver/upload", uploadSize = upload.received.Count, register = c.user.no,
-                    uploadManagementNumber = upload.no, userId = c.user.no, folderManagementNumber = folder.id, fileName = name,
-                    uploadStatus = upload.received.Count > 0 ? "P" : "W", registDate = Store.Date(DateTime.Now)
+                    fileSize = size, uploadUrl = c.baseUrl + "/fileserver/upload", uploadSize = upload.received.Count,
+                    uploadManagementNumber = upload.no, folderManagementNumber = folder.id, fileName = name
                 }
             };
         }
@@ -150,17 +147,7 @@ namespace BELBELIOServer
                 throw new ApiError(33102, "The file has another owner");
             string nonce = Guid.NewGuid().ToString("N");
             st.nonces[nonce] = new System.Collections.Generic.KeyValuePair<Login, Node>(c.login, file);
-            Uri url = c.request.Url;
-            return new
-            {
-                fileServer = new
-                {
-                    fileServerId = 1, fileServerSetId = 1, fileServerIp = url.Host, fileServerPort = url.Port.ToString(), fileServerUrl = c.baseUrl + "/fileserver/download",
-                    fileServerName = "file server", fileServerDomain = url.Host, fileServerHostName = url.Host, fileServerStoreCourse = "/", fileServerStatus = "A", registDate = Store.Date(DateTime.Now)
-                },
-                nonce = new { nonceId = nonce },
-                file = FileInfo(file)
-            };
+            return new { fileServer = new { fileServerUrl = c.baseUrl + "/fileserver/download", fileServerStatus = "A" }, nonce = new { nonceId = nonce }, file = FileInfo(file) };
         }
 
         /// <summary>

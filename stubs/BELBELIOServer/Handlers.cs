@@ -217,9 +217,8 @@ namespace BELBELIOServer
                 folder = new
                 {
                     folderManagementNumber = n.id, folderPasswordYn = n.password != null ? "Y" : "N", usId = n.owner.no,
-                    upperFolderManageNo = n.parent != null ? n.parent.id.ToString() : "", folderSttusCode = n.trashed ? "D" : "N",
-                    folderTyCode = "1", folderSe = st.SharedRoot(n) != null ? "SG" : "N", memo = n.memo, memoWrterId = n.owner.no,
-                    memoWritngDt = Store.Date(n.updated), registDt = Store.Date(n.created), updtDt = Store.Date(n.updated), encOwnerId = n.owner.encId
+                    upperFolderManageNo = n.parent != null ? n.parent.id.ToString() : "", folderSe = st.SharedRoot(n) != null ? "SG" : "N",
+                    memo = n.memo, registDt = Store.Date(n.created), updtDt = Store.Date(n.updated), encOwnerId = n.owner.encId
                 }
             };
         }
@@ -230,8 +229,7 @@ namespace BELBELIOServer
             {
                 passwordYn = n.parent.password != null ? "Y" : "N", folderManagementNumber = n.parent.id.ToString(), fileManagementNumber = n.id.ToString(),
                 fileVersion = n.version, fileName = n.name, fileSize = n.size, path = n.parent.path, memo = n.memo, fileHashcodeValue = Hash(n.data),
-                tag = String.Join(",", n.tags), encryptAlternative = "N", fileEncOwnerId = n.owner.encId, thumnailCourse = "",
-                registDate = Store.Date(n.created), register = n.owner.no, updateDate = Store.Date(n.updated), updateUser = n.owner.no
+                tag = String.Join(",", n.tags), fileEncOwnerId = n.owner.encId, registDate = Store.Date(n.created), updateDate = Store.Date(n.updated)
             };
         }
 
@@ -251,9 +249,7 @@ namespace BELBELIOServer
                 file = new
                 {
                     folderType = "1", folderManagementNumber = n.parent.id, fileManagementNumber = n.id, fileVersion = n.version, fileName = n.name,
-                    fileSize = n.size, path = n.parent.path, memo = n.memo, fileHashcodeValue = Hash(n.data), tag = n.tags, encryptAlternative = "N",
-                    fileOwnerId = n.owner.no, thumnailCourse = "", registDate = Store.Date(n.created), register = n.owner.no,
-                    updateDate = Store.Date(n.updated), updateUser = n.owner.no
+                    fileSize = n.size, path = n.parent.path, memo = n.memo, tag = n.tags, fileOwnerId = n.owner.no, updateDate = Store.Date(n.updated)
                 }
             };
         }

@@ -14,8 +14,8 @@ using Newtonsoft.Json.Linq;
 namespace BELBELIOServer
 {
     /// <summary>
-    /// A failed call: answered as HTTP 200 with {code, message}, or with the given HTTP status on
-    /// the file server, whose clients cannot read an envelope.
+    /// A failed call: answered as HTTP 200 with {code, message}; the file servers answer an HTTP
+    /// error status with it, as their clients read no envelope.
     /// </summary>
     class ApiError : Exception
     {
@@ -141,6 +141,7 @@ namespace BELBELIOServer
             JObject envelope = new JObject();
             RawAnswer raw = null;
             int status = 200;
+            string path = request.RawUrl;
 
             try
             {
@@ -151,7 +152,6 @@ namespace BELBELIOServer
                     call.rawBody = memory.ToArray();
                 }
 
-                string path = request.RawUrl;
                 int question = path.IndexOf('?');
                 call.query = HttpUtility.ParseQueryString(question < 0 ? "" : path.Substring(question + 1));
                 path = question < 0 ? path : path.Substring(0, question);
@@ -184,7 +184,8 @@ namespace BELBELIOServer
             catch (ApiError e)
             {
                 envelope = new JObject { ["code"] = e.code.ToString(), ["message"] = e.Message };
-                status = e.status;
+                // The uploader and downloader take any 2xx as done, so the file servers fail with 400.
+                status = e.status == 200 && path.StartsWith("/fileserver/") ? 400 : e.status;
             }
             catch (Exception e)
             {

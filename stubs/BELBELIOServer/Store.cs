@@ -294,16 +294,13 @@ namespace BELBELIOServer
                 type = node.folder ? "D" : "F",
                 passwordYn = node.password != null ? "Y" : "N",
                 favorited = node.favorite,
-                encrypted = false,
                 folderType = folderType,
                 name = node.name,
-                description = "",
                 path = node.parent != null ? node.parent.path : "/",
                 extension = node.folder || !node.name.Contains(".") ? "" : node.name.Substring(node.name.LastIndexOf('.') + 1),
                 size = node.size,
                 fileVer = node.folder ? -1 : node.version,
                 encOwnerId = node.owner.encId,
-                thumbnailPath = "",
                 memoYn = node.memo != null ? "Y" : "N",
                 registrationDate = Date(node.created),
                 updateDate = Date(node.updated),
@@ -311,7 +308,6 @@ namespace BELBELIOServer
                 parentId = node.parent != null ? node.parent.id.ToString() : "",
                 roleUpload = roles.Contains("upload") ? "1" : "0",
                 roleDownload = roles.Contains("download") ? "1" : "0",
-                cprtnManageNo = "",
                 folderCnrsManageNo = shared != null ? shared.id.ToString() : ""
             };
         }
