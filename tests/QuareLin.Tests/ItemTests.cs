@@ -30,6 +30,27 @@ namespace QuareLin.Tests
         }
 
         [Fact]
+        public void FavouritesSendBoxAndPersonalListings()
+        {
+            Api.LogIn("lee");
+            long leeFolder = Api.NewFolder("ForKim");
+            var role = new ShareProcessRequest.UserRole { userName = "kim", userRoleDownload = "Y" };
+            Api.Ok<BELBELIOResponse>(new ShareProcessRequest { folderManageNo = leeFolder, userRole = new System.Collections.Generic.List<ShareProcessRequest.UserRole> { role } }.request);
+
+            Api.LogIn();
+            long folder = Api.NewFolder("Outbox");
+            long file = Api.Store(folder, "send.txt", new byte[] { 1 });
+            Assert.Equal(new[] { "Starred" }, Api.List(FolderType.FavoriteList).Select(i => i.name));
+            Assert.Equal(file, Api.List(FolderType.SENDBOX, folder).Single().id);
+            Assert.Equal(file, Api.List(FolderType.Normal, folder).Single().id);
+
+            var personal = Api.List(FolderType.personal);
+            Assert.Contains(personal, i => i.id == folder && i.folderType == "1");
+            Assert.Contains(personal, i => i.id == leeFolder && i.folderType == "2");
+            Assert.All(personal, i => Assert.Equal("D", i.type));
+        }
+
+        [Fact]
         public void RenameOntoAnExistingNameAnswers33101()
         {
             Api.LogIn();
