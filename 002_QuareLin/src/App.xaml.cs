@@ -39,7 +39,7 @@ namespace QuareLin
             BELBELIO.Common.ShellAPI.RefreshTrayArea();
 
             var deviceId = new DeviceIdBuilder()
-                .AddOSVersion()
+                .AddOsVersion()
                 .AddUserName()
                 .ToString();
 

@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Net;
-using System.Net.Http;
 using System.Runtime.Serialization.Json;
 using System.Windows;
 using Newtonsoft.Json;
 using BELBELIO.Common;
-using BELBELIO.Common.Models;
 using BELBELIO.Net;
 
 namespace QuareLin

@@ -16,13 +16,12 @@ namespace QuareLin
             InitializeComponent();
         }
 
-        /// <summary>
-        /// A type not listed returns No without showing anything.
-        /// </summary>
         public static MessageBoxResult Show(string caption, string msg, BELBELIOMessageBoxType type)
         {
             switch (type)
             {
+                case BELBELIOMessageBoxType.OK:
+                    return Show(caption, msg, MessageBoxButton.OK, MessageBoxImage.None);
                 case BELBELIOMessageBoxType.YOU_NEED_TO_SAVE_OR_CANCEL:
                     return Show(caption, msg, MessageBoxButton.OKCancel, MessageBoxImage.Question);
                 case BELBELIOMessageBoxType.NOTICE:

@@ -34,8 +34,9 @@ namespace QuareLin
         }
 
         /// <summary>
-        /// Login windows return at once. Otherwise the local session state is cleared and login is
-        /// shown, once only, before logout is requested.
+        /// Login windows return at once. Otherwise, once only, the local state is cleared, login
+        /// is shown and logout is requested; the session is cleared only after the request has
+        /// taken it.
         /// </summary>
         public void SessionInitialized(string newLoginId = null)
         {
@@ -46,16 +47,17 @@ namespace QuareLin
             if (WindowUtils.IsWindowOpen<LoginWindow>("") == false)
             {
                 SharedMemData.instance.unlockedFolders.Clear();
-                SharedObject.instance.CurrentSession = null;
                 SharedObject.instance.CurrentUser = null;
 
                 LoginWindow.OpenLoginView(true, newLoginId);
 
                 // SessionCompleted runs on success and failure alike, so windows close whatever
-                // the logout result.
+                // the logout result. The DELETE takes its Authorization header from the session
+                // when it starts, so the session is cleared only after this call.
                 UserAuthRequest.requestLogout(
                     (response) => { response.isSuccess(); SessionCompleted(null, null); },
                     (failure) => { SessionCompleted(null, null); });
+                SharedObject.instance.CurrentSession = null;
             }
         }
     }

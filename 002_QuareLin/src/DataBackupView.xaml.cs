@@ -35,6 +35,17 @@ namespace QuareLin {
 
             view.ShowDialog();
         }
+
+        // The tree's events go to the view model's commands.
+        void BackupTree_Expanded(object sender, RoutedEventArgs e) {
+            ((DataBackupViewViewModel)DataContext).ExpandingCommand.Execute((e.OriginalSource as TreeViewItem)?.DataContext);
+        }
+
+        // NewValue is null when the selected folder leaves the tree (its parent is reloaded).
+        void BackupTree_SelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e) {
+            if (e.NewValue != null)
+                ((DataBackupViewViewModel)DataContext).SelectedFolderChangedCommand.Execute(e.NewValue);
+        }
     }
 
     internal class BackupCompleteViewViewModel : ViewModelBase {
@@ -133,7 +144,7 @@ namespace QuareLin {
                 id = 0,
                 path = "/"
             };
-            Model.RemoteItem remoteItem = new Model.RemoteItem(null, item1, true, BELBELIO.Common.DisplayType.ITEM_LIST, false);
+            Model.RemoteItem remoteItem = new Model.RemoteItem(null, item1, true, BELBELIO.Common.DisplayType.List, false);
             remoteItem.ResetChildren(true);
 
             backupTreeViewItems.Add(remoteItem);
@@ -277,7 +288,7 @@ namespace QuareLin {
         private void loadBackupFolders(Model.RemoteItem parent) {
             RemoteItemProvider provider = new RemoteItemProvider(true);
 
-            provider.GetBackupItems(BELBELIO.Net.FolderType.Directory, parent, BELBELIO.Common.DisplayType.ITEM_LIST, (ObservableCollection<Model.BELBELIOItem> items) => {
+            provider.GetBackupItems(BELBELIO.Net.FolderType.Directory, parent, BELBELIO.Common.DisplayType.List, (ObservableCollection<Model.BELBELIOItem> items) => {
                 
                 // An empty result leaves the parent's current children and expansion state
                 // unchanged.

@@ -84,7 +84,7 @@ namespace QuareLin
     public string displaySize {
       get
       {
-        return Utils.getDisplaySize(size);
+        return TransferUtils.getDisplaySize(size);
       }
     }
 
@@ -232,11 +232,11 @@ namespace QuareLin
         return;
       }
 
-      if(fileWriteSate == FileWriteSate.create)
+      if(fileWriteSate == FileWriteSate.OVERWRITE)
       {
         path = string.Format("{0}/{1}", savePath, fileName);
       }
-      else if(fileWriteSate == FileWriteSate.resume)
+      else if(fileWriteSate == FileWriteSate.APPEND)
       {
         path = string.Format("{0}/{1}", savePath, fileName);
         FileInfo file = new FileInfo(string.Format("{0}{1}", path, ".dormeno"));
@@ -273,7 +273,7 @@ namespace QuareLin
           Directory.CreateDirectory(info.Directory.FullName);
         }
       }
-      else if (info.Exists && fileWriteSate == FileWriteSate.create)
+      else if (info.Exists && fileWriteSate == FileWriteSate.OVERWRITE)
       {
         info.Delete();
       }

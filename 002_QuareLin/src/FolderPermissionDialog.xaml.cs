@@ -120,17 +120,17 @@ namespace QuareLin
     {
       get
       {
-        return roles.Contains(EnumUtils.toStringValue(FolderPermissionType.upload));
+        return roles.Contains(EnumUtils.toStringValue(FolderPermissionType.UPLOAD));
       }
       set
       {
         if (value)
         {
-          roles.Add(EnumUtils.toStringValue(FolderPermissionType.upload));
+          roles.Add(EnumUtils.toStringValue(FolderPermissionType.UPLOAD));
         }
         else
         {
-          roles.Remove(EnumUtils.toStringValue(FolderPermissionType.upload));
+          roles.Remove(EnumUtils.toStringValue(FolderPermissionType.UPLOAD));
         }
         NotifyPropertyChanged("allowUpload");
       }
@@ -140,17 +140,17 @@ namespace QuareLin
     {
       get
       {
-        return roles.Contains(EnumUtils.toStringValue(FolderPermissionType.download));
+        return roles.Contains(EnumUtils.toStringValue(FolderPermissionType.DOWNLOAD));
       }
       set
       {
         if (value)
         {
-          roles.Add(EnumUtils.toStringValue(FolderPermissionType.download));
+          roles.Add(EnumUtils.toStringValue(FolderPermissionType.DOWNLOAD));
         }
         else
         {
-          roles.Remove(EnumUtils.toStringValue(FolderPermissionType.download));
+          roles.Remove(EnumUtils.toStringValue(FolderPermissionType.DOWNLOAD));
         }
         NotifyPropertyChanged("allowDownload");
       }
@@ -160,17 +160,17 @@ namespace QuareLin
     {
       get
       {
-        return roles.Contains(EnumUtils.toStringValue(FolderPermissionType.delete));
+        return roles.Contains(EnumUtils.toStringValue(FolderPermissionType.DELETE));
       }
       set
       {
         if (value)
         {
-          roles.Add(EnumUtils.toStringValue(FolderPermissionType.delete));
+          roles.Add(EnumUtils.toStringValue(FolderPermissionType.DELETE));
         }
         else
         {
-          roles.Remove(EnumUtils.toStringValue(FolderPermissionType.delete));
+          roles.Remove(EnumUtils.toStringValue(FolderPermissionType.DELETE));
         }
         NotifyPropertyChanged("allowDelete");
       }
@@ -180,21 +180,22 @@ namespace QuareLin
     {
       get
       {
-        return roles.Contains(EnumUtils.toStringValue(FolderPermissionType.preview));
+        return roles.Contains(EnumUtils.toStringValue(FolderPermissionType.PREVIEW));
       }
       set
       {
         if (value)
         {
-          roles.Add(EnumUtils.toStringValue(FolderPermissionType.preview));
+          roles.Add(EnumUtils.toStringValue(FolderPermissionType.PREVIEW));
           roles.Add(EnumUtils.toStringValue(FolderPermissionType.read_comment));
         }
         else
         {
-          roles.Remove(EnumUtils.toStringValue(FolderPermissionType.preview));
+          roles.Remove(EnumUtils.toStringValue(FolderPermissionType.PREVIEW));
           roles.Remove(EnumUtils.toStringValue(FolderPermissionType.read_comment));
         }
         NotifyPropertyChanged("allowPreview");
+        NotifyPropertyChanged("allowComment");
       }
     }
 

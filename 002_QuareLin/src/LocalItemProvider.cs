@@ -164,6 +164,16 @@ namespace QuareLin
             return subItems;
         }
 
+        /// <summary>
+        /// The desktop with its children loaded to depth - 1, as GetRoot gives it.
+        /// </summary>
+        public override ObservableCollection<QuareLin.Model.BELBELIOItem> GetRootSync(DisplayType displayType, int depth = 3)
+        {
+            var root = new QuareLin.Model.LocalDirectoryItem(IntPtr.Zero, browseLocation(), directoryOnly, displayType, false, null);
+            root.Items = GetItemsSync(root, displayType, depth - 1);
+            return new ObservableCollection<QuareLin.Model.BELBELIOItem> { root };
+        }
+
         private void GetRootAsync(DisplayType displayType, Action<ObservableCollection<QuareLin.Model.BELBELIOItem>> callback, int depth)
         { 
             

@@ -4,8 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Markup;
 using System.Windows.Markup.Primitives;
 using BELBELIO.Common;
-using BELBELIO.Common.Models;
-using BELBELIO.Common.Windows;
 using BELBELIO.Net;
 
 using System.Threading;
@@ -26,6 +24,7 @@ namespace QuareLin
             InitializeComponent();
             LoginWindowViewModel viewModel = new LoginWindowViewModel();
             DataContext = viewModel;
+            ClearPasswordOnUserChange(viewModel);
 
             // Get Device Id
             Logging.logMessage("System Id : " + Utils.GetSystemId());
@@ -46,7 +45,7 @@ namespace QuareLin
             else
             {
                 // The Closing and LocationChanged handlers are attached only once the update check
-                // reports no update (setupLogin), not here.
+                // reports no update or a non-mandatory update is declined (setupLogin), not here.
                 checkUpdateApplicaiton();
             }
         }
@@ -58,7 +57,9 @@ namespace QuareLin
             // This constructor never checks for updates and does not hook LocationChanged, so the
             // popup does not follow window moves.
             InitializeComponent();
-            DataContext = new LoginWindowViewModel();
+            LoginWindowViewModel viewModel = new LoginWindowViewModel();
+            DataContext = viewModel;
+            ClearPasswordOnUserChange(viewModel);
 
             // Get Device Id
             Logging.logMessage("System Id : " + Utils.GetSystemId());
@@ -107,6 +108,31 @@ namespace QuareLin
         {
 
         }
+
+        /// <summary>
+        /// A PasswordBox can't bind, so each change is handed to AuthVM.CurrentUser here and
+        /// LoginCommand finds it there.
+        /// </summary>
+        private void txtPassword_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            ((LoginWindowViewModel)DataContext).AuthVM.CurrentUser.Password = txtPassword.Password;
+        }
+
+        /// <summary>
+        /// Picking another saved ID replaces CurrentUser with an empty password, so the box is
+        /// emptied to match.
+        /// </summary>
+        private void ClearPasswordOnUserChange(LoginWindowViewModel viewModel)
+        {
+            viewModel.AuthVM.PropertyChanged += (sender, e) =>
+            {
+                if (e.PropertyName == "CurrentUser")
+                {
+                    txtPassword.Clear();
+                }
+            };
+        }
+
         // RePosition_Popup ..
         /// <summary>
         /// reset PopUp Position
@@ -167,7 +193,8 @@ namespace QuareLin
         //Auto Update ..
         private void AutoUpdaterOnCheckForUpdateEvent(UpdateInfoEventArgs args)
         {
-            // A null result and the no-update case both go on to set up the login window.
+            // A null result, the no-update case and a declined non-mandatory update go on to set
+            // up the login window.
             if (args != null)
             {
                 if (args.IsUpdateAvailable)
@@ -199,6 +226,11 @@ namespace QuareLin
                         {
                             BELBELIOMessageBox.Show("Alert", exception.Message);
                         }
+                    }
+                    else if (!args.Mandatory)
+                    {
+                        // Declined: the login window stays in use.
+                        setupLogin();
                     }
                 }
                 else

@@ -73,10 +73,10 @@ namespace QuareLin
             }
             else
             {
-                // Local session data is cleared before the server call, so it is already gone even
-                // when the logout request fails.
+                // The DELETE takes its Authorization header from the session when it starts, so
+                // the local session is cleared right after the call, and is gone even when the
+                // logout request fails.
                 SharedMemData.instance.unlockedFolders.Clear();
-                SharedObject.instance.CurrentSession = null;
                 SharedObject.instance.CurrentUser = null;
 
                 UserAuthRequest.requestLogout((response) => {
@@ -92,6 +92,7 @@ namespace QuareLin
                 }, (failedMsg) => {
                     MessageBox.Show(failedMsg);
                 });
+                SharedObject.instance.CurrentSession = null;
             }
         }
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using BELBELIO.Net;
-using BELBELIO.Net.Model;
 using BELBELIO.Common;
 using QuareLin.Model;
 using System.Diagnostics;
@@ -42,7 +41,7 @@ namespace QuareLin
         {
             bool isList = !directoryOnly;
             items.Sort((a, b) => {
-                return isList ? a.CompareTo(b, sortType, isSortAsc) : a.CompareTo(b, SortType.Name, true);
+                return isList ? a.CompareTo(b, sortType, isSortAsc) : a.CompareTo(b, SortType.NAME, true);
             });
  
             return items;
@@ -323,7 +322,7 @@ namespace QuareLin
 
         public override BrowseLocation browseLocation()
         {
-            return BrowseLocation.REMOTE;
+            return BrowseLocation.Remote;
         }
 
         /// <summary>

@@ -68,7 +68,7 @@ namespace QuareLin
             RemoteItemProvider provider = new RemoteItemProvider(true);
             // The results are handled in a callback, so the tree fills in after this method
             // returns.
-            provider.GetItems(FolderType.personal, myFolders, DisplayType.directory, (ObservableCollection<BELBELIOItem> items, long parentNo) =>
+            provider.GetItems(FolderType.personal, myFolders, DisplayType.List, (ObservableCollection<BELBELIOItem> items, long parentNo) =>
             {
                 // The home node is built with the root's number, and here it takes the number the
                 // request reports for the parent.
@@ -118,7 +118,7 @@ namespace QuareLin
             // type is allowed.
             if (remoteItemType == RemoteItem.RemoteFolderType.guest || remoteItemType == RemoteItem.RemoteFolderType.share || remoteItemType == RemoteItem.RemoteFolderType.together)
             {
-                if (ShareMembersRequest.hasUsersFolderPermission(folder.managedNumber(), session.userId))
+                if (ShareMembersRequest.hasUsersFolderPermission(folder.managedNumber(), session.userId, FolderPermissionType.UPLOAD))
                 {
                     return true;
                 }
@@ -185,7 +185,7 @@ namespace QuareLin
         private void loadFolders(RemoteItem parent)
         {
             RemoteItemProvider provider = new RemoteItemProvider(true);
-            provider.GetItems(FolderType.personal, parent, DisplayType.directory, (ObservableCollection<BELBELIOItem> items, long parentNo) =>
+            provider.GetItems(FolderType.personal, parent, DisplayType.List, (ObservableCollection<BELBELIOItem> items, long parentNo) =>
             {
                 // An empty result leaves the children that Clean left in place and does not expand
                 // the node.

@@ -1,8 +1,6 @@
 using System;
 using System.Windows.Controls;
 using System.Windows;
-using BELBELIO.CtrlLib;
-using QuareLin.UI.Model;
 using QuareLin.Model;
 
 namespace QuareLin

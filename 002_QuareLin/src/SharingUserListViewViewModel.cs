@@ -28,6 +28,8 @@ namespace QuareLin {
         bool isAlreadySharing;
         public Action<bool> reloadHandler;
         private List<String> basicFolderPermissions;
+        // Login IDs shared when the list was loaded; the ones no longer listed are removed on confirm.
+        private List<String> memberIds = new List<String>();
         public string folderName
         {
             get
@@ -138,6 +140,7 @@ namespace QuareLin {
                     {
                         this.sharedUsers.Add(users[key]);
                     }
+                    this.memberIds = this.sharedUsers.Select(u => u.loginId).ToList();
 
 
                     if(this.sharedUsers.Count > 0)
@@ -234,7 +237,7 @@ namespace QuareLin {
             {
                 if (response.isSuccess())
                 {
-                    this.reloadHandler(true);
+                    this.reloadHandler?.Invoke(true);
                     // obj is the window passed as the command parameter. It closes only after the
                     // server accepts the change; on failure it stays open with an alert.
                     if(obj != null)
@@ -253,11 +256,36 @@ namespace QuareLin {
             });
         }
         /// <summary>
-        /// Existing share: each non-owner user is sent with its stored role codes, one entry per
-        /// code. Users removed from the list are left out of the request.
+        /// Existing share: users removed from the list stop sharing first, one request at a time.
+        /// Then each remaining non-owner user is sent with its stored role codes, one entry per code.
         /// </summary>
         void updateSharing(object obj)
         {
+            string removedId = this.memberIds.Except(this.sharedUsers.Select(u => u.loginId)).FirstOrDefault();
+            if (removedId != null)
+            {
+                ShareMembersDeleteRequest deleteRqt = new ShareMembersDeleteRequest();
+                deleteRqt.folderManageNo = this.folderManagementNumber;
+                deleteRqt.id = removedId;
+                deleteRqt.request(delegate (BELBELIOResponse response)
+                {
+                    if (response.isSuccess())
+                    {
+                        this.memberIds.Remove(removedId);
+                        this.updateSharing(obj);
+                    }
+                    else
+                    {
+                        this.showAlert(Convert.ToInt32(response.code), response.message);
+                    }
+                },
+                delegate (string failure)
+                {
+                    this.showAlert(failure);
+                });
+                return;
+            }
+
             ShareMembersModifyRequest modifyRqt = new ShareMembersModifyRequest();
             var permissions = new List<ShareMembersModifyRequest.FolderShareUserPermission>();
 
@@ -277,6 +305,12 @@ namespace QuareLin {
 
                     permissions.Add(permission);
                 }
+            }
+            // With every user removed there is nothing left to modify.
+            if (permissions.Count == 0)
+            {
+                (obj as Window)?.Close();
+                return;
             }
             modifyRqt.folderManageNo = this.folderManagementNumber;
             modifyRqt.permissions = permissions;

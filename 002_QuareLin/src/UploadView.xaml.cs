@@ -188,7 +188,7 @@ namespace QuareLin
 				}
 				else
 				{
-					Logging.logMessage("error : " + itemResponse.message, Logging.LogLevel.ERROR);
+					Logging.logMessage("error : " + itemResponse.message, LogLevel.ERROR);
 				}
 
 			});

@@ -8,7 +8,7 @@ using System.Net.NetworkInformation;
 using System.Text;
 using System.Threading;
 using System.Web;
-using System.Web.UI.WebControls;
+using BELBELIO.Common;
 using System.Windows;
 using System.Windows.Media;
 using QuareLin.Model;
@@ -44,7 +44,7 @@ namespace QuareLin
                 this.Children = new List<Uploader>();
             }
 
-            this.state = BELBELIO.Common.TransferState.waiting;
+            this.state = BELBELIO.Common.TransferState.Pending;
         }
 
         ~Uploader()
@@ -136,7 +136,7 @@ namespace QuareLin
         /// </summary>
         public string contentPath => uploadItem.Path.Substring(this.localParentFolder.Path.Length);
 
-        public string displaySize => BELBELIO.Common.Utils.getDisplaySize(this.size);
+        public string displaySize => BELBELIO.Common.TransferUtils.getDisplaySize(this.size);
 
         public string saveFilePath
         {
@@ -172,7 +172,7 @@ namespace QuareLin
                 {
                     if (this.parent.uploadItem.isDirectory() && this.parent.state != value)
                     {
-                        if (this.parent.state != BELBELIO.Common.TransferState.error || this.parent.state == BELBELIO.Common.TransferState.waiting)
+                        if (this.parent.state != BELBELIO.Common.TransferState.Error || this.parent.state == BELBELIO.Common.TransferState.Pending)
                         {
                             this.parent.state = value;
                         }
@@ -189,9 +189,9 @@ namespace QuareLin
         {
             get
             {
-                if (this.state == BELBELIO.Common.TransferState.waiting) return "대기";
-                else if (this.state == BELBELIO.Common.TransferState.transfering) return "전송중";
-                else if (this.state == BELBELIO.Common.TransferState.done) return "완료";
+                if (this.state == BELBELIO.Common.TransferState.Pending) return "대기";
+                else if (this.state == BELBELIO.Common.TransferState.Progress) return "전송중";
+                else if (this.state == BELBELIO.Common.TransferState.Done) return "완료";
                 else return "실패";
             }
         }
@@ -200,9 +200,9 @@ namespace QuareLin
         {
             get
             {
-                if (state.Equals(BELBELIO.Common.TransferState.waiting)) return "#f2f2f2";
-                else if (state.Equals(BELBELIO.Common.TransferState.transfering)) return "#8ca9e7";
-                else if (state.Equals(BELBELIO.Common.TransferState.done)) return "#d5eafa";
+                if (state.Equals(BELBELIO.Common.TransferState.Pending)) return "#f2f2f2";
+                else if (state.Equals(BELBELIO.Common.TransferState.Progress)) return "#8ca9e7";
+                else if (state.Equals(BELBELIO.Common.TransferState.Done)) return "#d5eafa";
                 else return "#f2f2f2";
             }
         }
@@ -211,9 +211,9 @@ namespace QuareLin
         {
             get
             {
-                if (state.Equals(BELBELIO.Common.TransferState.waiting)) return "#666666";
-                else if (state.Equals(BELBELIO.Common.TransferState.transfering)) return "#fefefe";
-                else if (state.Equals(BELBELIO.Common.TransferState.done)) return "#666666";
+                if (state.Equals(BELBELIO.Common.TransferState.Pending)) return "#666666";
+                else if (state.Equals(BELBELIO.Common.TransferState.Progress)) return "#fefefe";
+                else if (state.Equals(BELBELIO.Common.TransferState.Done)) return "#666666";
                 else return "#e53939";
             }
         }
@@ -286,7 +286,7 @@ namespace QuareLin
             headers.Add("Authorization", $"BeforeBearer {BELBELIO.Common.SharedObject.instance.CurrentSession.sessionId}");
             // Values other than a Range dictionary must be strings, because PostMultipart casts
             // them with "as string".
-            headers.Add("Range", new Dictionary<string, long>() { { "start", fileWriteSate == BELBELIO.Common.FileWriteSate.resume ? uploadServerInfo.uploadSize : 0 }, { "end", size } });
+            headers.Add("Range", new Dictionary<string, long>() { { "start", fileWriteSate == BELBELIO.Common.FileWriteSate.APPEND ? uploadServerInfo.uploadSize : 0 }, { "end", size } });
 
             var param = new Dictionary<string, object>();
             param.Add("uploadManagementNumber", $"{uploadServerInfo.uploadManagementNumber}");
@@ -299,11 +299,11 @@ namespace QuareLin
             param.Add("callType", "C");
             param.Add("encryptAlternative", "N");
             // A resume write state adds no dupMode field.
-            if (this.fileWriteSate == BELBELIO.Common.FileWriteSate.normal)
+            if (this.fileWriteSate == BELBELIO.Common.FileWriteSate.OVERWRITE)
             {
                 param.Add("dupMode", "O");
             }
-            else if (this.fileWriteSate == BELBELIO.Common.FileWriteSate.updated)
+            else if (this.fileWriteSate == BELBELIO.Common.FileWriteSate.CREATENEW)
             {
                 param.Add("dupMode", "R");
             }
@@ -322,7 +322,7 @@ namespace QuareLin
                 Name = this.realFileName,
                 ContentType = BELBELIO.Common.TransferUtils.getContentType(this.realFileName),
                 FilePath = this.fullPath,
-                offset = fileWriteSate == BELBELIO.Common.FileWriteSate.resume ? uploadServerInfo.uploadSize : 0
+                offset = fileWriteSate == BELBELIO.Common.FileWriteSate.APPEND ? uploadServerInfo.uploadSize : 0
             };
 
             param.Add("fileData", formFile);
@@ -387,11 +387,11 @@ namespace QuareLin
 
             data.Add("callType", "C");
             data.Add("encryptAlternative", "N");
-            if (fileWriteSate == BELBELIO.Common.FileWriteSate.normal)
+            if (fileWriteSate == BELBELIO.Common.FileWriteSate.OVERWRITE)
             {
                 data.Add("dupMode", "O");
             }
-            else if (fileWriteSate == BELBELIO.Common.FileWriteSate.updated)
+            else if (fileWriteSate == BELBELIO.Common.FileWriteSate.CREATENEW)
             {
                 data.Add("dupMode", "R");
             }
@@ -419,7 +419,7 @@ namespace QuareLin
         /// </summary>
         protected virtual void OnCompleted(EventArgs e)
         {
-            state = BELBELIO.Common.TransferState.done;
+            state = BELBELIO.Common.TransferState.Done;
             var handler = this.Completed;
             if (handler != null)
                 handler(this, e);
@@ -510,7 +510,7 @@ namespace QuareLin
                     {
                         using (Stream requestStream = BELBELIO.Common.WebRequestExtensions.GetRequestStreamWithTimeout(wr)) // 시작
                         {
-                            state = BELBELIO.Common.TransferState.transfering;
+                            state = BELBELIO.Common.TransferState.Progress;
 
                             foreach (var param in parameters)
                             {
@@ -593,7 +593,7 @@ namespace QuareLin
                     catch (IOException ioe) // 파일을 찾을 수 없는 경우
                     {
                         Logging.logMessage(realFileName + "===============" + ioe.Message, 2);
-                        state = BELBELIO.Common.TransferState.error;
+                        state = BELBELIO.Common.TransferState.Error;
                         Completed(this, new ErrorEventArgs() { Message = ioe.Message, Code = -100 });
                         return null;
                     }
@@ -623,7 +623,7 @@ namespace QuareLin
                 catch (Exception e)
                 {
                     Logging.logMessage(realFileName + "===============" + e.Message, 2);
-                    state = BELBELIO.Common.TransferState.error;
+                    state = BELBELIO.Common.TransferState.Error;
                     Completed(this, new ErrorEventArgs() { Message = e.Message, Code = -99 });
                 }
                 return null;
@@ -631,7 +631,7 @@ namespace QuareLin
             catch (WebException e) // 사용자로부터 서버 접근 거부
             {
                 Logging.logMessage(realFileName + "===============" + e.Message, 2);
-                state = BELBELIO.Common.TransferState.error;
+                state = BELBELIO.Common.TransferState.Error;
                 Completed(this, new ErrorEventArgs() { Message = e.Message, Code = -100 });
                 return null;
             }

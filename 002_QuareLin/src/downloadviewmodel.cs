@@ -1,6 +1,3 @@
-using Dul;
-using Dul.Net;
-using Dul.SRP;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -252,7 +249,7 @@ namespace QuareLin
         {
             get
             {
-                return string.Format("파일 : {0}    폴더 : {1}    크기 : {2}", this.fileCount.ToString("N0"), this.folderCount.ToString("N0"), Utils.getDisplaySize(this.totalDownloadSize));
+                return string.Format("파일 : {0}    폴더 : {1}    크기 : {2}", this.fileCount.ToString("N0"), this.folderCount.ToString("N0"), TransferUtils.getDisplaySize(this.totalDownloadSize));
             }
         }
 
@@ -278,7 +275,7 @@ namespace QuareLin
         {
             get
             {
-                return Utils.getDisplaySize(this._currentSpeed) + "/s";
+                return TransferUtils.getDisplaySize(this._currentSpeed) + "/s";
             }
         }
 
@@ -286,7 +283,7 @@ namespace QuareLin
         {
             get
             {
-                return Utils.getDisplayTime(this._totalDownloadElapsedSeconds + this._currentDownloadElapsedSeconds);
+                return TransferUtils.getDisplayTime(this._totalDownloadElapsedSeconds + this._currentDownloadElapsedSeconds);
             }
         }
 
@@ -441,7 +438,7 @@ namespace QuareLin
                 this.folderCount++;
                 // Fetches one level of children synchronously. A null result is treated as a
                 // server communication failure.
-                ObservableCollection<BELBELIOItem> itemsSync = new RemoteItemProvider(false).GetItemsSync(file, DisplayType.ALL, 1);
+                ObservableCollection<BELBELIOItem> itemsSync = new RemoteItemProvider(false).GetItemsSync(file, DisplayType.List, 1);
                 if (itemsSync == null)
                 {
                     
@@ -538,7 +535,7 @@ namespace QuareLin
                     // Otherwise null ends the run through downloadComplete.
                     foreach (Downloader downloader in this.downloadList)
                     {
-                        if (downloader.state == TransferState.STATE_PROGRESSING)
+                        if (downloader.state == TransferState.Progress)
                         {
                             return downloader;
                         }
@@ -654,12 +651,12 @@ namespace QuareLin
                     {
                         return true;
                     }
-                    downloader.state = TransferState.STATE_COMPLETED;
+                    downloader.state = TransferState.Done;
                     return false;
                 }
                 string message = "파일명 : " + downloader.fileName;
                 string message2 = "동일한 이름의 파일이 있습니다\n덮어쓰시겠습니까?";
-                Dictionary<string, object> dictionary = FileExistMessageBox.Show(message, message2, FileMessageBoxActionType.CONFIRM_OVERWRITE);
+                Dictionary<string, object> dictionary = FileExistMessageBox.Show(message, message2, FileMessageBoxActionType.DOWNLOAD);
                 this.applyAllCompleteDownloadType = (bool)dictionary["APPLY_ALL"];
                 string text = (string)dictionary["RESULT"];
                 bool flag4 = text == "O";
@@ -680,7 +677,7 @@ namespace QuareLin
                     {
                         downloader.fileWriteSate = FileWriteSate.SKIP;
                         this.fileCompleteDownloadType = FileWriteSate.SKIP;
-                        downloader.state = TransferState.STATE_COMPLETED;
+                        downloader.state = TransferState.Done;
                         return false;
                     }
                 }
@@ -700,12 +697,12 @@ namespace QuareLin
                         {
                             return true;
                         }
-                        downloader.state = TransferState.STATE_COMPLETED;
+                        downloader.state = TransferState.Done;
                         return false;
                     }
                     string message3 = "파일명 : " + downloader.fileName;
                     string message4 = "전송 중 실패한 파일입니다.\n이어받으시겠습니까?";
-                    Dictionary<string, object> dictionary2 = FileExistMessageBox.Show(message3, message4, FileMessageBoxActionType.CONFIRM_RESUME);
+                    Dictionary<string, object> dictionary2 = FileExistMessageBox.Show(message3, message4, FileMessageBoxActionType.DOWNLOAD_CONTINUE);
                     this.applyAllResumeDownloadType = (bool)dictionary2["APPLY_ALL"];
                     string text2 = (string)dictionary2["RESULT"];
                     bool flag8 = text2 == "O";
@@ -726,7 +723,7 @@ namespace QuareLin
                         {
                             this.fileResumeDownloadType = FileWriteSate.SKIP;
                             downloader.fileWriteSate = FileWriteSate.SKIP;
-                            downloader.state = TransferState.STATE_COMPLETED;
+                            downloader.state = TransferState.Done;
                             return false;
                         }
                     }
@@ -783,7 +780,7 @@ namespace QuareLin
         /// </summary>
         private void requestCreateFolder(Downloader downloader)
         {
-            downloader.state = TransferState.STATE_COMPLETED;
+            downloader.state = TransferState.Done;
             this.ProcessNextItem(this, EventArgs.Empty);
             string savePath = downloader.savePath;
             bool flag = !Directory.Exists(savePath);
@@ -820,7 +817,7 @@ namespace QuareLin
                     bool flag2 = !this.checkDownloadFileStatus(downloader);
                     if (flag2)
                     {
-                        downloader.state = TransferState.STATE_COMPLETED;
+                        downloader.state = TransferState.Done;
                         this.ProcessNextItem(this, EventArgs.Empty);
                     }
                     else
@@ -842,7 +839,7 @@ namespace QuareLin
                                 this.StartDownload(downloader);
                             }, delegate (string errorCode, string message)
                             {
-                                downloader.state = TransferState.STATE_FAILED;
+                                downloader.state = TransferState.Error;
                                 this.showAlert(message);
                                 this.ProcessNextItem(this, EventArgs.Empty);
                             });
@@ -868,7 +865,7 @@ namespace QuareLin
             for (int i = this.downloadList.Count - 1; i >= 0; i--)
             {
                 Downloader item = this.downloadList.ElementAt(i);
-                if (item.state == TransferState.STATE_COMPLETED)
+                if (item.state == TransferState.Done)
                 {
                     this.downloadList.Remove(item);
                 }
@@ -922,15 +919,15 @@ namespace QuareLin
             else
             {
                 double num3 = this.totalDownloadSize - num;
-                this.remainingTime = Utils.getDisplayTime(num3 / e.CurrentSpeed);
+                this.remainingTime = TransferUtils.getDisplayTime(num3 / e.CurrentSpeed);
             }
             // These must be assigned before unitProgress, whose setter raises the notifications
             // that read them.
             this._currentDownloadElapsedSeconds = e.ElapsedSeconds;
             this._currentSpeed = e.CurrentSpeed;
             this.unitProgress = (double)((int)e.ProgressPercentage);
-            this.downloadTotalProgress = string.Format("{0}/{1}({2}%)", Utils.getDisplaySize(num), Utils.getDisplaySize(this.totalDownloadSize), num2.ToString("0"));
-            this.downloadProgress = string.Format("{0}/{1}({2}%)", Utils.getDisplaySize(e.BytesReceived), Utils.getDisplaySize(this.unitDownloadSize), (e.BytesReceived / this.unitDownloadSize * 100.0).ToString("0"));
+            this.downloadTotalProgress = string.Format("{0}/{1}({2}%)", TransferUtils.getDisplaySize(num), TransferUtils.getDisplaySize(this.totalDownloadSize), num2.ToString("0"));
+            this.downloadProgress = string.Format("{0}/{1}({2}%)", TransferUtils.getDisplaySize(e.BytesReceived), TransferUtils.getDisplaySize(this.unitDownloadSize), (e.BytesReceived / this.unitDownloadSize * 100.0).ToString("0"));
         }
 
         /// <summary>
@@ -1080,7 +1077,7 @@ namespace QuareLin
                 }
                 else
                 {
-                    bool flag2 = downloader.state == TransferState.STATE_COMPLETED;
+                    bool flag2 = downloader.state == TransferState.Done;
                     if (flag2)
                     {
                         items.Remove(downloader);

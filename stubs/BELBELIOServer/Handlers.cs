@@ -22,7 +22,7 @@ namespace BELBELIOServer
             s.On("GET", "/user/ids", c => new { user = new { name = c.user.name, users = new[] { c.user.id } } });
             s.On("POST", "/user/usage", c => Capacity(st, c.user, "", st.Find(c.user, "", c.Long("folderManagementNumber"), true).size));
             s.On("POST", "/user/passwordChangeDelay", c => { c.user.passwordChangeYn = "N"; return null; });
-            s.On("POST", "/user/searchUser", c => new { loginId = Known(st, c.Str("id")).id });
+            s.On("POST", "/user/searchUser", c => new { loginId = Known(st, c.Str("id")).id }, open: true);
             s.On("POST", "/share/searchUserInfo", c => { Account a = Known(st, c.Str("id")); return new { ownerId = a.no, loginId = a.id, email = "", nm = a.name, encOwnerId = a.encId }; });
             s.On("POST", "/signup/loginIdCheck", c => SignUpCheck(st, c.Str("id")), open: true);
             s.On("GET", "/adapter/version", c => new { adpterInfo = st.settings.adpterInfo }, open: true);

@@ -124,7 +124,7 @@ namespace QuareLin.Tests
                 { "certificationKey", Constants.certificationKey }, { "userId", session.userId },
                 { "folderManagementNumber", opert.folderManagementNumber.ToString() }, { "fileName", name },
                 { "fileSize", opert.fileSize.ToString() }, { "callType", "C" }, { "encryptAlternative", "N" },
-                { "fileData", new FormFile { Name = name, ContentType = "application/octet-stream", FilePath = path, offset = opert.uploadSize } }
+                { "fileData", new BELBELIO.Net.FormFile { Name = name, ContentType = "application/octet-stream", FilePath = path, offset = opert.uploadSize } }
             };
             try
             {

@@ -27,7 +27,7 @@ namespace QuareLin.Model
         private bool _isExpanded;
         private bool _isSelected;
 
-        public BELBELIOItem(BrowseLocation browseLocation, DisplayType displayType = DisplayType.LIST, BELBELIOItem parent = null)
+        public BELBELIOItem(BrowseLocation browseLocation, DisplayType displayType = DisplayType.List, BELBELIOItem parent = null)
         {
             this.displayType = displayType;
             this.browseLocation = browseLocation;

@@ -246,6 +246,14 @@ namespace QuareLin.Model
 			}
 		}
 
+		/// <summary>
+		/// A changed child is read again in place of the old one.
+		/// </summary>
+		public override void changeSubItem(string path)
+		{
+			renameSubItem(path, path);
+		}
+
 		public override void renameSubItem(string oldPath, string newPath)
 		{
 		    if (!directoryOnly)

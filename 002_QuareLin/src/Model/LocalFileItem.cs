@@ -32,5 +32,14 @@ namespace QuareLin.Model
 		{
 			return false;
 		}
+
+		// A file has no children to keep.
+		public override void createSubItem(string path) { }
+
+		public override void deleteSubItem(string path) { }
+
+		public override void changeSubItem(string path) { }
+
+		public override void renameSubItem(string oldPath, string newPath) { }
 	}
 }

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Drawing;
-using QuareLin.ViewModel;
 using BELBELIO.Common;
 using static BELBELIO.Common.ShellAPI;
 using System;
@@ -8,10 +7,8 @@ using System.Runtime.InteropServices;
 using System.Text;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using BELBELIO.Common.ViewModel;
 using System.IO;
 using System.Windows.Interop;
-using BELBELIO.Common.Explorer;
 using System.Linq;
 
 namespace QuareLin.Model
@@ -84,7 +81,7 @@ namespace QuareLin.Model
         protected static SortType sortType = SortType.NAME;
         protected static bool isSortAsc = true;
 
-        public LocalItem(IntPtr pIDL, BrowseLocation browseLocation, DisplayType displayType = DisplayType.LIST, bool isHidden = false, LocalItem parent = null) : base(browseLocation, displayType, parent)
+        public LocalItem(IntPtr pIDL, BrowseLocation browseLocation, DisplayType displayType = DisplayType.List, bool isHidden = false, LocalItem parent = null) : base(browseLocation, displayType, parent)
         {
             this.pIDL = pIDL;
             this.isHidden = isHidden;
@@ -132,7 +129,7 @@ namespace QuareLin.Model
         protected SHGFI imageInfoFlag()
         {
             SHGFI flag = 0;
-            if (displayType == DisplayType.ICON)
+            if (displayType == DisplayType.LargeIcon)
             {
                 flag |= SHGFI.SHGFI_LARGEICON;
             }
@@ -152,7 +149,7 @@ namespace QuareLin.Model
         {
             if (icon == null)
             {
-                Dictionary<string, ImageSource> iconList = displayType == DisplayType.ICON ? _largeIconCache : _smallIconCache;
+                Dictionary<string, ImageSource> iconList = displayType == DisplayType.LargeIcon ? _largeIconCache : _smallIconCache;
 
                 ImageSource savedIcon;
                 if (iconList.TryGetValue($"{shInfo.iIcon}", out savedIcon))
@@ -161,7 +158,7 @@ namespace QuareLin.Model
                     return icon;
                 }
                 SHIL flags = SHIL.SHIL_LARGE;
-                if (displayType != DisplayType.ICON)
+                if (displayType != DisplayType.LargeIcon)
                 {
                     flags = SHIL.SHIL_SMALL;
                 }
@@ -525,11 +522,11 @@ namespace QuareLin.Model
             FileAttributes attr = File.GetAttributes(path);
             if (attr.HasFlag(FileAttributes.Directory))
             {
-                return new LocalDirectoryItem(path);
+                return new LocalDirectoryItem(path, BrowseLocation.Local);
             }
             else
             {
-                return new LocalFileItem(path);
+                return new LocalFileItem(path, BrowseLocation.Local);
             }
         }
         #endregion

@@ -10,8 +10,6 @@ using System.Windows.Media.Imaging;
 
 using BELBELIO.Common;
 using BELBELIO.Net;
-using BELBELIO.Common.Multicast;
-using BELBELIO.Common.InProcessMessaging;
 
 namespace QuareLin.Model
 {
@@ -48,6 +46,8 @@ namespace QuareLin.Model
             [StringValue("guestRoot")] guestRoot,
             [StringValue("shareRoot")] shareRoot,
             [StringValue("trashRoot")] trashRoot,
+            [StringValue("favorireRoot")] favorireRoot,
+            [StringValue("shareMemberRoot")] shareMemberRoot,
             [StringValue("movieStreaming")] movieStreaming,
             [StringValue("myFolder")] myFolder,
             [StringValue("guest")] guest,
@@ -106,7 +106,7 @@ namespace QuareLin.Model
         /// falls back to %TEMP%\dormenotmp for the shell lookup. Icon loading failures are logged,
         /// not thrown, so the item is still created.
         /// </summary>
-        public RemoteItem(RemoteItem parent, String name, String path, RemoteFolderType folderType, bool directoryOnly, DisplayType displayType = DisplayType.Small) : base(BrowseLocation.ONLINE, displayType, parent)
+        public RemoteItem(RemoteItem parent, String name, String path, RemoteFolderType folderType, bool directoryOnly, DisplayType displayType = DisplayType.List) : base(BrowseLocation.Remote, displayType, parent)
         {
             this.directoryOnly = directoryOnly;
 
@@ -138,7 +138,7 @@ namespace QuareLin.Model
         /// code. The temp folder is created first because loadFileInfo puts placeholder files and
         /// folders there for the shell to inspect.
         /// </summary>
-        public RemoteItem(RemoteItem parent, FolderItem folderItem, bool directoryOnly, DisplayType displayType = DisplayType.Small, bool isHidden= false) : base(BrowseLocation.ONLINE, displayType, parent)
+        public RemoteItem(RemoteItem parent, FolderItem folderItem, bool directoryOnly, DisplayType displayType = DisplayType.List, bool isHidden= false) : base(BrowseLocation.Remote, displayType, parent)
         {
             this.directoryOnly = directoryOnly;
 
@@ -164,7 +164,7 @@ namespace QuareLin.Model
         /// Copies the display type and directory-only flag from the original item. The folder kind
         /// is derived again from the server code rather than copied.
         /// </summary>
-        public RemoteItem(RemoteItem parent, RemoteItem originalItem) : base(BrowseLocation.ONLINE, originalItem.displayType, parent)
+        public RemoteItem(RemoteItem parent, RemoteItem originalItem) : base(BrowseLocation.Remote, originalItem.displayType, parent)
         {
             directoryOnly = originalItem.directoryOnly;
 
@@ -199,7 +199,7 @@ namespace QuareLin.Model
         {
             ShellAPI.SHGFI flag = 0;
 
-            if (displayType == DisplayType.Large)
+            if (displayType == DisplayType.LargeIcon)
             {
                 flag |= ShellAPI.SHGFI.LARGEICON;
             }
@@ -220,7 +220,7 @@ namespace QuareLin.Model
             ImageSource image;
 
             Dictionary<string, ImageSource> _iconCache =
-                (displayType == DisplayType.Large) ? _largeIconCache : _smallIconCache;
+                (displayType == DisplayType.LargeIcon) ? _largeIconCache : _smallIconCache;
 
             string key = "Directory_" + EnumUtils.toStringValue(folderType);
             if (!isDirectory()) key = System.IO.Path.GetExtension(folderItem.name);
@@ -281,9 +281,9 @@ namespace QuareLin.Model
                         //게스트폴더 - 업/ 다운 버전
                         if (getFolderPermission() == FolderPermissionType.UploadAndDownload)
                             icon = new BitmapImage(new Uri("/Resources/guest_updown.png", UriKind.RelativeOrAbsolute));
-                        else if (getFolderPermission() == FolderPermissionType.Download)
+                        else if (getFolderPermission() == FolderPermissionType.DOWNLOAD)
                             icon = new BitmapImage(new Uri("/Resources/guest_down.png", UriKind.RelativeOrAbsolute));
-                        else if (getFolderPermission() == FolderPermissionType.Upload)
+                        else if (getFolderPermission() == FolderPermissionType.UPLOAD)
                             icon = new BitmapImage(new Uri("/Resources/guest_up.png", UriKind.RelativeOrAbsolute));
                         else
                             icon = new BitmapImage(new Uri("/Resources/일반폴더.ico", UriKind.RelativeOrAbsolute));
@@ -352,7 +352,7 @@ namespace QuareLin.Model
                     // Large display uses the extra-large shell image list; everything else uses
                     // the small one.
                     ShellAPI.SHIL imageListType = ShellAPI.SHIL.EXTRALARGE;
-                    if (displayType != DisplayType.Large)
+                    if (displayType != DisplayType.LargeIcon)
                     {
                         imageListType = ShellAPI.SHIL.SMALL;
                     }
@@ -434,9 +434,9 @@ namespace QuareLin.Model
             if (this.folderItem.roleDownload == "1" && this.folderItem.roleUpload == "1")
                 return FolderPermissionType.UploadAndDownload;
             else if (this.folderItem.roleDownload == "1")
-                return FolderPermissionType.Download;
+                return FolderPermissionType.DOWNLOAD;
             else if (this.folderItem.roleUpload == "1")
-                return FolderPermissionType.Upload;
+                return FolderPermissionType.UPLOAD;
             else
                 return FolderPermissionType.None;
         }
@@ -623,6 +623,16 @@ namespace QuareLin.Model
         {
             return folderType > RemoteFolderType.movieStreaming;
         }
+
+        // Remote children come from the server's listing (ReloadForce); local shell changes
+        // never name a remote path.
+        public override void createSubItem(string path) { }
+
+        public override void deleteSubItem(string path) { }
+
+        public override void changeSubItem(string path) { }
+
+        public override void renameSubItem(string oldPath, string newPath) { }
 
         protected override bool getHasMemo()
         {

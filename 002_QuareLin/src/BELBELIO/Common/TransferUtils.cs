@@ -169,12 +169,12 @@ namespace BELBELIO.Common
                 
                 // A Download permission also satisfies NoAuth and Read requests. UploadOnly grants
                 // nothing here, so any non-empty request fails.
-                if (compFolderPermission == FolderPermissionType.FolderPermissionDownload)
+                if (compFolderPermission == FolderPermissionType.UploadAndDownload)
                 {
-                    folderPermissions.Add(FolderPermissionType.FolderPermissionNoAuth);
-                    folderPermissions.Add(FolderPermissionType.FolderPermissionRead);
+                    folderPermissions.Add(FolderPermissionType.None);
+                    folderPermissions.Add(FolderPermissionType.DOWNLOAD);
                 }
-                else if (compFolderPermission != FolderPermissionType.FolderPermissionUploadOnly)
+                else if (compFolderPermission != FolderPermissionType.UPLOAD)
                 {
                     folderPermissions.Add(compFolderPermission);
                 }
@@ -285,9 +285,9 @@ namespace BELBELIO.Common
                         // at the first item that fails.
                         switch (permission)
                         {
-                            case FolderPermissionType.FolderPermissionRead:     // 파일 다운로드 제한 - READ
+                            case FolderPermissionType.DOWNLOAD:     // 파일 다운로드 제한 - READ
                                 break;
-                            case FolderPermissionType.FolderPermissionDownload:    // 전체권한, 다운로드만 가능 - WRITE
+                            case FolderPermissionType.UploadAndDownload:    // 전체권한, 다운로드만 가능 - WRITE
                                 break;
                             default:
                                 if (showAlert)
@@ -329,9 +329,9 @@ namespace BELBELIO.Common
                         switch (permission)
                         {
                             
-                            case FolderPermissionType.FolderPermissionRead:     // 파일 다운로드 제한 - READ
+                            case FolderPermissionType.DOWNLOAD:     // 파일 다운로드 제한 - READ
                                 break;
-                            case FolderPermissionType.FolderPermissionDownload:    // 전체권한, 다운로드만 가능 - WRITE
+                            case FolderPermissionType.UploadAndDownload:    // 전체권한, 다운로드만 가능 - WRITE
                                 break;
                             default:
                                 if (showAlert)

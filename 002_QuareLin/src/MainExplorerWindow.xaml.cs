@@ -1,0 +1,107 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using BELBELIO.Common;
+using QuareLin.Model;
+
+namespace QuareLin
+{
+    /// <summary>
+    /// The main screen after login: the local and the remote explorer, and the commands that
+    /// start every job on their selection.
+    /// </summary>
+    public partial class MainExplorerWindow : BaseWindow
+    {
+        static ProgressWindow progressWindow;
+        static int loadingCount;
+
+        public RelayCommand UploadCommand { get; }
+        public RelayCommand DownloadCommand { get; }
+        public RelayCommand SendCommand { get; }
+        public RelayCommand ShareCommand { get; }
+        public RelayCommand MemoCommand { get; }
+        public RelayCommand InfoCommand { get; }
+        public RelayCommand BackupCommand { get; }
+        public RelayCommand AboutCommand { get; }
+        public RelayCommand SettingCommand { get; }
+        public RelayCommand LogoutCommand { get; }
+        public RelayCommand QuitCommand { get; }
+        public RelayCommand CopyCommand { get; }
+        public RelayCommand CutCommand { get; }
+        public RelayCommand PasteCommand { get; }
+        public RelayCommand DeleteCommand { get; }
+
+        public MainExplorerWindow()
+        {
+            InitializeComponent();
+
+            UploadCommand = new RelayCommand(obj => UploadView.OpenUploadView(this, remoteFolder, localExplorerView.selectedItems.ToList(), reloadRemote), obj => remoteFolder != null && localExplorerView.selectedItems.Count > 0);
+            DownloadCommand = new RelayCommand(obj => DownloadView.OpenDownloadView(this, localExplorerView.currentFolder as LocalDirectoryItem, remoteExplorerView.selectedItems.ToList(), reloadLocal), obj => localExplorerView.currentFolder is LocalDirectoryItem && remoteExplorerView.selectedItems.Count > 0);
+            SendCommand = new RelayCommand(obj => SendView.OpenSendView(this, localExplorerView.selectedItems.ToList()), obj => localExplorerView.selectedItems.Count > 0);
+            ShareCommand = new RelayCommand(obj => SharingUserListView.OpenSharingUserListView(selectedRemote, reloadRemote), obj => selectedRemote != null && selectedRemote.isShareable());
+            MemoCommand = new RelayCommand(obj => MemoView.OpenMemoViewView(selectedRemote, reloadRemote), obj => selectedRemote != null);
+            InfoCommand = new RelayCommand(obj => FileInfoView.OpenFileInfoView(selectedRemote), obj => selectedRemote != null);
+            BackupCommand = new RelayCommand(obj => DataBackupView.OpenDataBackupView(remoteExplorerView.selectedItems.ToList(), reloadRemote), obj => remoteExplorerView.selectedItems.Count > 0);
+            AboutCommand = new RelayCommand(obj => ExplorerInfoView.OpenInfoView());
+            SettingCommand = new RelayCommand(obj => SettingWindow.OpenSettingWindow());
+            LogoutCommand = new RelayCommand(obj => SessionInitialized());
+            QuitCommand = new RelayCommand(obj => quit());
+            CopyCommand = new RelayCommand(obj => SharedMemData.instance.focusedExplorerView?.Copy());
+            CutCommand = new RelayCommand(obj => SharedMemData.instance.focusedExplorerView?.Cut());
+            PasteCommand = new RelayCommand(obj => SharedMemData.instance.focusedExplorerView?.Paste(null, null, null));
+            DeleteCommand = new RelayCommand(obj => SharedMemData.instance.focusedExplorerView?.Delete());
+            DataContext = this;
+
+            ExplorerError.errorHandler = (message) => Dispatcher.InvokeIfRequired(() => BELBELIOMessageBox.Show(message));
+
+            localExplorerView.init(BrowseLocation.Local, "");
+            remoteExplorerView.init(BrowseLocation.Remote, "");
+            SourceInitialized += (sender, e) =>
+            {
+                localExplorerView.initAdorner(this);
+                remoteExplorerView.initAdorner(this);
+            };
+            SharedMemData.instance.focusedExplorerView = remoteExplorerView;
+        }
+
+        RemoteItem remoteFolder => remoteExplorerView.currentFolder as RemoteItem;
+
+        // The item chosen in the remote list, else the remote folder that is open.
+        RemoteItem selectedRemote => remoteExplorerView.selectedItems.OfType<RemoteItem>().FirstOrDefault() ?? remoteFolder;
+
+        void reloadRemote(bool reload)
+        {
+            if (reload)
+                remoteExplorerView.ReloadForce(remoteFolder, true);
+        }
+
+        void reloadLocal(bool reload)
+        {
+            if (reload)
+                localExplorerView.openFolder(localExplorerView.currentFolder);
+        }
+
+        void quit()
+        {
+            if (ConfiremExitMessageBox.Show(MessageBoxButton.OKCancel) == MessageBoxResult.OK)
+                Application.Current.Shutdown();
+        }
+
+        public static void showLoadingProgress(bool topmost)
+        {
+            if (loadingCount++ > 0)
+                return;
+            progressWindow = new ProgressWindow { Topmost = topmost };
+            progressWindow.Show();
+        }
+
+        public static void hideLoadingProgress()
+        {
+            if (loadingCount == 0 || --loadingCount > 0)
+                return;
+            progressWindow?.Close();
+            progressWindow = null;
+        }
+    }
+}
