@@ -168,6 +168,49 @@ namespace QuareLin
 
             currentFolder = folder;
             loadList();
+            if (location == BrowseLocation.Local)
+                watch(folder.Path);
+        }
+
+        FileSystemWatcher watcher;
+
+        /// <summary>
+        /// Follows changes in the local folder that is open: the tree's receivers keep its
+        /// children, the list is read again, and a created file may be the placeholder of a
+        /// remote item dragged out (FileDataManager).
+        /// </summary>
+        void watch(string path)
+        {
+            watcher?.Dispose();
+            watcher = null;
+            if (!Directory.Exists(path))
+                return;
+
+            watcher = new FileSystemWatcher(path);
+            watcher.Created += (sender, e) => onChange(e.FullPath, folder =>
+            {
+                FileDataManager.instance.CreatedFileDataCheck(e.FullPath);
+                folder?.createSubItem(e.FullPath);
+            });
+            watcher.Deleted += (sender, e) => onChange(e.FullPath, folder => folder?.deleteSubItem(e.FullPath));
+            watcher.Renamed += (sender, e) => onChange(e.FullPath, folder => folder?.renameSubItem(e.OldFullPath, e.FullPath));
+            watcher.Changed += (sender, e) => Dispatcher.InvokeIfRequired(() => treeFolder()?.changeSubItem(e.FullPath));
+            watcher.EnableRaisingEvents = true;
+        }
+
+        void onChange(string path, Action<BELBELIOItem> receive)
+        {
+            Dispatcher.InvokeIfRequired(() =>
+            {
+                receive(treeFolder());
+                loadList();
+            });
+        }
+
+        // The tree's item for the open folder, whose children the receivers keep.
+        BELBELIOItem treeFolder()
+        {
+            return data.treeItems.FirstOrDefault()?.findPathItem(currentFolder.Path)?.FirstOrDefault();
         }
 
         void loadList()

@@ -451,6 +451,8 @@ namespace QuareLin
           bool statusCode = true;
           if ((int)httpWebResponse.StatusCode > 400)
           {
+            state = TransferState.Error;
+            this.Completed(this, new ErrorEventArgs() { Message = httpWebResponse.StatusDescription, Code = (int)httpWebResponse.StatusCode });
             return;
           }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Windows;
 using BELBELIO.Common;
@@ -27,10 +28,6 @@ namespace QuareLin
         public RelayCommand SettingCommand { get; }
         public RelayCommand LogoutCommand { get; }
         public RelayCommand QuitCommand { get; }
-        public RelayCommand CopyCommand { get; }
-        public RelayCommand CutCommand { get; }
-        public RelayCommand PasteCommand { get; }
-        public RelayCommand DeleteCommand { get; }
 
         public MainExplorerWindow()
         {
@@ -47,12 +44,12 @@ namespace QuareLin
             SettingCommand = new RelayCommand(obj => SettingWindow.OpenSettingWindow());
             LogoutCommand = new RelayCommand(obj => SessionInitialized());
             QuitCommand = new RelayCommand(obj => quit());
-            CopyCommand = new RelayCommand(obj => SharedMemData.instance.focusedExplorerView?.Copy());
-            CutCommand = new RelayCommand(obj => SharedMemData.instance.focusedExplorerView?.Cut());
-            PasteCommand = new RelayCommand(obj => SharedMemData.instance.focusedExplorerView?.Paste(null, null, null));
-            DeleteCommand = new RelayCommand(obj => SharedMemData.instance.focusedExplorerView?.Delete());
             DataContext = this;
 
+            // A placeholder dropped out of the remote list starts the download of its item there;
+            // the download writes its partial file under the placeholder's name and so replaces it.
+            FileDataManager.instance.fileCreatedHandler = (item, path) => Dispatcher.InvokeIfRequired(() =>
+                DownloadView.OpenDownloadView(this, new LocalDirectoryItem(Path.GetDirectoryName(path), BrowseLocation.Local), item, reloadLocal));
             ExplorerError.errorHandler = (message) => Dispatcher.InvokeIfRequired(() => BELBELIOMessageBox.Show(message));
 
             localExplorerView.init(BrowseLocation.Local, "");

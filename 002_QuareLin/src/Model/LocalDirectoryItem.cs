@@ -194,7 +194,7 @@ namespace QuareLin.Model
 		    if (!subDirectoryLoaded)
 		        return;
 		    var _pIDL = LocalItem.PIDLFromPath(path, null);
-		    if (File.Exists(path) || Directory.Exists(path))
+		    if (!File.Exists(path) && !Directory.Exists(path))
 		    {
 		        return;
 		    }
