@@ -38,7 +38,10 @@ namespace QuareLin {
 
         // The tree's events go to the view model's commands.
         void BackupTree_Expanded(object sender, RoutedEventArgs e) {
-            ((DataBackupViewViewModel)DataContext).ExpandingCommand.Execute((e.OriginalSource as TreeViewItem)?.DataContext);
+            // Only a folder whose children are not loaded yet: the tree also raises Expanded when
+            // a load opens the node itself.
+            if ((e.OriginalSource as TreeViewItem)?.DataContext is Model.RemoteItem folder && folder.HasDummyChild)
+                ((DataBackupViewViewModel)DataContext).ExpandingCommand.Execute(folder);
         }
 
         // NewValue is null when the selected folder leaves the tree (its parent is reloaded).

@@ -139,7 +139,6 @@ namespace QuareLin
             dropEffectStream.Write(dropEffect, 0, dropEffect.Length);
             obj.SetData(DataFormats.FileDrop, filePaths);
             obj.SetData("Preferred DropEffect", dropEffectStream);
-            Clipboard.SetDataObject(obj);
         }
 
         /// <summary>

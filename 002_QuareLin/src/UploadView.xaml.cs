@@ -148,7 +148,7 @@ namespace QuareLin
 				// returns.
 				var itemResponse = itemRequest.requestSync();
 
-				if (itemResponse.isSuccess())
+				if (itemResponse != null && itemResponse.isSuccess())
 				{
 					var typeList = new List<string>();
 					var idList = new List<string>();
@@ -188,7 +188,7 @@ namespace QuareLin
 				}
 				else
 				{
-					Logging.logMessage("error : " + itemResponse.message, LogLevel.ERROR);
+					Logging.logMessage("error : " + itemResponse?.message, LogLevel.ERROR);
 				}
 
 			});

@@ -42,5 +42,21 @@ namespace QuareLin
             RemoteItem myRootItem = (parent as MainExplorerWindow).remoteExplorerView.findMyRoot();
             (sendView.DataContext as SendViewViewModel).LoadRootitems(myRootItem, items);
         }
+
+        // The tree's events go to the view model's commands.
+        void FolderTree_Expanded(object sender, RoutedEventArgs e)
+        {
+            // Only a folder whose children are not loaded yet: the tree also raises Expanded when
+            // a load opens the node itself.
+            if ((e.OriginalSource as TreeViewItem)?.DataContext is Model.RemoteItem folder && folder.HasDummyChild)
+                ((SendViewViewModel)DataContext).ExpandingCommand.Execute(folder);
+        }
+
+        // NewValue is null when the selected folder leaves the tree (its parent is reloaded).
+        void FolderTree_SelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
+        {
+            if (e.NewValue != null)
+                ((SendViewViewModel)DataContext).SelectedFolderChangedCommand.Execute(e.NewValue);
+        }
     }
 }
