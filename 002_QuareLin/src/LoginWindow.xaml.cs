@@ -24,7 +24,6 @@ namespace QuareLin
             InitializeComponent();
             LoginWindowViewModel viewModel = new LoginWindowViewModel();
             DataContext = viewModel;
-            ClearPasswordOnUserChange(viewModel);
 
             // Get Device Id
             Logging.logMessage("System Id : " + Utils.GetSystemId());
@@ -57,9 +56,7 @@ namespace QuareLin
             // This constructor never checks for updates and does not hook LocationChanged, so the
             // popup does not follow window moves.
             InitializeComponent();
-            LoginWindowViewModel viewModel = new LoginWindowViewModel();
-            DataContext = viewModel;
-            ClearPasswordOnUserChange(viewModel);
+            DataContext = new LoginWindowViewModel();
 
             // Get Device Id
             Logging.logMessage("System Id : " + Utils.GetSystemId());
@@ -116,21 +113,6 @@ namespace QuareLin
         private void txtPassword_PasswordChanged(object sender, RoutedEventArgs e)
         {
             ((LoginWindowViewModel)DataContext).AuthVM.CurrentUser.Password = txtPassword.Password;
-        }
-
-        /// <summary>
-        /// Picking another saved ID replaces CurrentUser with an empty password, so the box is
-        /// emptied to match.
-        /// </summary>
-        private void ClearPasswordOnUserChange(LoginWindowViewModel viewModel)
-        {
-            viewModel.AuthVM.PropertyChanged += (sender, e) =>
-            {
-                if (e.PropertyName == "CurrentUser")
-                {
-                    txtPassword.Clear();
-                }
-            };
         }
 
         // RePosition_Popup ..

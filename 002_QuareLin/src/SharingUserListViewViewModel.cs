@@ -306,12 +306,6 @@ namespace QuareLin {
                     permissions.Add(permission);
                 }
             }
-            // With every user removed there is nothing left to modify.
-            if (permissions.Count == 0)
-            {
-                (obj as Window)?.Close();
-                return;
-            }
             modifyRqt.folderManageNo = this.folderManagementNumber;
             modifyRqt.permissions = permissions;
             modifyRqt.request(delegate (BELBELIOResponse response)

@@ -64,7 +64,6 @@ namespace QuareLin {
 
         private void DoFindAccount(object obj)
         {
-            if (String.IsNullOrEmpty(this.shareUserId)) return;
             // The signed-in user can't be added because that user is the owner. The comparison
             // ignores case.
             if(String.Equals(this.shareUserId.ToLower(),SharedObject.instance.CurrentUser.UserName, StringComparison.OrdinalIgnoreCase))

@@ -102,8 +102,8 @@ namespace BELBELIOServer
             if (list == null)
                 throw new ApiError(90400, "A list of users is required");
             bool first = nameKey == "userName";
-            if (first == folder.members.Count > 0)
-                throw new ApiError(first ? 33108 : 33109, first ? "The folder is already shared" : "The folder is not shared");
+            if (first && folder.members.Count > 0)
+                throw new ApiError(33108, "The folder is already shared");
             var members = new Dictionary<Account, List<string>>();
             foreach (JObject entry in list)
             {

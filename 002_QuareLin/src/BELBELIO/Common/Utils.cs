@@ -46,11 +46,11 @@ namespace BELBELIO.Common
         }
 
         /// <summary>
-        /// A file size as the Windows explorer lists it: whole kilobytes, rounded up.
+        /// A file size as the shell formats it.
         /// </summary>
         public static string ToFileSizeStr(long size)
         {
-            return string.Format("{0:N0} KB", (size + 1023) / 1024);
+            return QuareLin.Model.LocalItem.StrFormatByteSize(size);
         }
 
         public static void Shutdown()
