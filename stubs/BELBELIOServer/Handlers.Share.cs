@@ -57,7 +57,7 @@ namespace BELBELIOServer
         {
             Node n = st.Find(c.user, "", c.Id(), true);
             Node root = st.SharedRoot(n);
-            List<string> roles = root == null ? new List<string>() : st.Roles(c.user, n);
+            List<string> roles = root == null || root.members.Count == 0 ? new List<string>() : st.Roles(c.user, n);
             string commonNo = root == null ? "" : root.id.ToString();
             return new
             {
@@ -85,7 +85,7 @@ namespace BELBELIOServer
         static List<string> ModifiedRoles(JObject entry)
         {
             var roles = (entry["folderCnrsRoles"] as JArray ?? new JArray()).Select(r => (string)r["cnrsAuthorCode"]).Distinct().ToList();
-            if (roles.Any(r => r == null || !shareCodes.Split(' ').Contains(r)))
+            if (roles.Any(r => r == null || !Store.ownerRoles.Contains(r)))
                 throw new ApiError(90400, "Unknown role code");
             return roles;
         }
@@ -112,6 +112,7 @@ namespace BELBELIOServer
                     members[account] = roles(entry);
             }
             folder.members = members;
+            folder.share = true;
             return null;
         }
 

@@ -9,8 +9,6 @@ namespace BELBELIOServer
 {
     static partial class Handlers
     {
-        const string shareCodes = "header download upload preview delete comment";
-
         public static void Register(StandIn s)
         {
             Store st = s.store;

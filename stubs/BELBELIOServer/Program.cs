@@ -29,6 +29,9 @@ namespace BELBELIOServer
             public string name;
             public string password;
             public bool favorite;
+            // A share folder with no members yet; area "" (my folders) or "/backup".
+            public bool share;
+            public string area = "";
         }
 
         public int port = 8080;

@@ -26,8 +26,8 @@ namespace BELBELIOServer
     }
 
     /// <summary>
-    /// A folder or a file. Trashed nodes stay in their parent until deleted for good; members
-    /// (login id to role codes) make a folder shared.
+    /// A folder or a file. Trashed nodes stay in their parent until deleted for good; a share
+    /// folder (share) gives its members (account to role codes) their roles.
     /// </summary>
     class Node
     {
@@ -45,6 +45,7 @@ namespace BELBELIOServer
         public bool trashed;
         public bool favorite;
         public bool encoded;
+        public bool share;
         public Login lockedBy;
         public int version = 1;
         public DateTime created = DateTime.Now;
@@ -117,7 +118,7 @@ namespace BELBELIOServer
             {
                 Account owner = FindAccount(entry.owner);
                 if (owner != null)
-                    Add(new Node { area = "", folder = true, name = entry.name, password = entry.password, favorite = entry.favorite, owner = owner, parent = owner.roots[""] });
+                    Add(new Node { area = entry.area, folder = true, name = entry.name, password = entry.password, favorite = entry.favorite, share = entry.share, owner = owner, parent = owner.roots[entry.area] });
             }
         }
 
@@ -177,7 +178,7 @@ namespace BELBELIOServer
         public Node SharedRoot(Node node)
         {
             for (Node n = node; n != null; n = n.parent)
-                if (n.members.Count > 0)
+                if (n.share)
                     return n;
             return null;
         }
@@ -280,14 +281,14 @@ namespace BELBELIOServer
         }
 
         /// <summary>
-        /// The FolderItem the client reads. folderType: 1 my folder, 3 my shared folder, 2 shared
+        /// The FolderItem the client reads. folderType: 1 my folder, 2 my share folder, 3 shared
         /// with the viewer.
         /// </summary>
         public object Item(Node node, Account viewer)
         {
             List<string> roles = Roles(viewer, node);
             Node shared = SharedRoot(node);
-            string folderType = node.owner != viewer ? "2" : shared != null ? "3" : "1";
+            string folderType = node.owner != viewer ? "3" : shared != null ? "2" : "1";
             return new
             {
                 id = node.id,

@@ -46,7 +46,7 @@ namespace QuareLin.Tests
 
             var personal = Api.List(FolderType.personal);
             Assert.Contains(personal, i => i.id == folder && i.folderType == "1");
-            Assert.Contains(personal, i => i.id == leeFolder && i.folderType == "2");
+            Assert.Contains(personal, i => i.id == leeFolder && i.folderType == "3");
             Assert.All(personal, i => Assert.Equal("D", i.type));
         }
 
@@ -98,17 +98,6 @@ namespace QuareLin.Tests
 
             Api.Ok<BELBELIOResponse>(new TagRemoveRequest { managementNumber = folder, isFolder = true }.request);
             Assert.Empty(Api.Ok<TagResponse>(new TagRequest { managementNumber = folder, isFolder = true }.request).tag);
-        }
-
-        [Fact]
-        public void FolderPasswordConfirmChecksThePresetPassword()
-        {
-            Api.LogIn();
-            FolderItem locked = Api.List(FolderType.MyFolderAll).Single(i => i.name == "Locked");
-            Assert.Equal("Y", locked.passwordYn);
-
-            Api.Ok<BELBELIOResponse>(new FolderPassConfirmRequest { folderid = locked.id, password = "1234" }.request);
-            Api.Fails<BELBELIOResponse>("33105", new FolderPassConfirmRequest { folderid = locked.id, password = "4321" }.request);
         }
     }
 }

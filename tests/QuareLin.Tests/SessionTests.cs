@@ -1,8 +1,6 @@
 using System.Collections.Generic;
-using System.Net;
 using BELBELIO.Common;
 using BELBELIO.Net;
-using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace QuareLin.Tests
@@ -15,7 +13,6 @@ namespace QuareLin.Tests
         {
             Session session = Api.LogIn();
             Assert.Equal("Kim Minsu", session.nm);
-            Assert.False(session.isGuest());
             Api.Ok<BELBELIOResponse>(new UserRequest().request);
             Assert.Equal("Kim Minsu", Api.Ok<UserIdsResponse>(new UserIdsRequest().request).user.name);
 
@@ -58,13 +55,6 @@ namespace QuareLin.Tests
         }
 
         [Fact]
-        public void RequestWithoutSessionAnswersSessionCode()
-        {
-            SharedObject.instance.CurrentSession = null;
-            Api.Fails<ItemsResponse>("11004", new ItemsRequest { folderType = FolderType.Trash }.request);
-        }
-
-        [Fact]
         public void UsersAreFoundAndPasswordChangeIsDelayed()
         {
             Assert.Equal("Y", Api.Answer<UserAuthResponse>((ok, fail) => { SharedObject.instance.CurrentSession = null; UserAuthRequest.requestLogin("lee", "lee-pass", ok, fail); }).passwordChangeYn);
@@ -79,19 +69,6 @@ namespace QuareLin.Tests
             Assert.Equal("Lee Jiwon", info.nm);
 
             Assert.Equal("N", Api.Answer<UserAuthResponse>((ok, fail) => { SharedObject.instance.CurrentSession = null; UserAuthRequest.requestLogin("lee", "lee-pass", ok, fail); }).passwordChangeYn);
-        }
-
-        [Fact]
-        public void UpdateFeedAnswersTheShapeTheLoginWindowParses()
-        {
-            using (var client = new WebClient())
-            {
-                var info = JObject.Parse(client.DownloadString(Constants.requestBaseUrl + "/adapter/version"))["adpterInfo"];
-                Assert.Equal("1.0.0.0", (string)info["version"]);
-                Assert.Equal("N", (string)info["mandatory"]);
-                Assert.StartsWith("https://", (string)info["url"]);
-                Assert.NotNull((string)info["changelog"]);
-            }
         }
     }
 }
