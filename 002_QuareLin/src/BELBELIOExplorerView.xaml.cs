@@ -64,7 +64,6 @@ namespace QuareLin
                 treeProvider = new RemoteItemProvider(true);
                 listProvider = new RemoteItemProvider(false);
                 addRemoteRoot("내 폴더", RemoteItem.RemoteFolderType.myFolderRoot);
-                addRemoteRoot("게스트 폴더", RemoteItem.RemoteFolderType.guestRoot);
                 addRemoteRoot("공유 폴더", RemoteItem.RemoteFolderType.shareRoot);
                 addRemoteRoot("즐겨찾기", RemoteItem.RemoteFolderType.favorireRoot);
                 addRemoteRoot("휴지통", RemoteItem.RemoteFolderType.trashRoot);
@@ -98,7 +97,7 @@ namespace QuareLin
             var item = (e.OriginalSource as TreeViewItem)?.DataContext as BELBELIOItem;
             if (item is RemoteItem remote)
             {
-                if (remote.HasDummyChild)
+                if (remote.HasDummyChild && unlocked(remote, () => loadTreeChildren(remote)))
                     loadTreeChildren(remote);
             }
             else if (item != null)
@@ -147,24 +146,32 @@ namespace QuareLin
         }
 
         /// <summary>
-        /// Lists the folder. A locked remote folder asks for its password first, once per login.
+        /// True when the folder is not a locked remote one still to unlock; else asks for its
+        /// password, once per login, and goes on with then when it is right.
+        /// </summary>
+        bool unlocked(RemoteItem remote, Action then)
+        {
+            if (remote == null || !remote.IsLock || remote.isUnlock())
+                return true;
+            PasswordView.CheckFolderPassword((window, success) =>
+            {
+                window?.Close();
+                if (success)
+                {
+                    remote.unlock();
+                    then();
+                }
+            }, remote.managedNumber());
+            return false;
+        }
+
+        /// <summary>
+        /// Lists the folder. A locked remote folder asks for its password first.
         /// </summary>
         public void openFolder(BELBELIOItem folder)
         {
-            var remote = folder as RemoteItem;
-            if (remote != null && remote.IsLock && !remote.isUnlock())
-            {
-                PasswordView.CheckFolderPassword((window, success) =>
-                {
-                    window?.Close();
-                    if (success)
-                    {
-                        remote.unlock();
-                        openFolder(remote);
-                    }
-                }, remote.managedNumber());
+            if (!unlocked(folder as RemoteItem, () => openFolder(folder)))
                 return;
-            }
 
             currentFolder = folder;
             loadList();
@@ -260,12 +267,26 @@ namespace QuareLin
             loadList();
         }
 
+        /// <summary>
+        /// Lists the open folder again, and its own loaded nodes in the tree.
+        /// </summary>
         void reload()
         {
-            if (location == BrowseLocation.Remote)
-                ReloadForce(currentFolder as RemoteItem, true);
-            else
-                loadList();
+            if (currentFolder is RemoteItem folder)
+                reloadTreeNodes(data.treeItems, folder);
+            loadList();
+        }
+
+        // The folder itself when it was picked in the tree, else the loaded nodes with its number.
+        void reloadTreeNodes(IEnumerable<BELBELIOItem> nodes, RemoteItem folder)
+        {
+            foreach (var node in nodes.OfType<RemoteItem>().Where(node => !node.HasDummyChild))
+            {
+                if (node == folder || folder.managedNumber() != 0 && node.managedNumber() == folder.managedNumber())
+                    loadTreeChildren(node);
+                else
+                    reloadTreeNodes(node.Items, folder);
+            }
         }
 
         public void Delete()
@@ -284,12 +305,14 @@ namespace QuareLin
                 return;
             }
 
+            // In the trash, delete removes for good.
+            bool complete = (currentFolder as RemoteItem)?.getFolderType() == RemoteItem.RemoteFolderType.trashRoot;
             requestEach(items.OfType<RemoteItem>(), (item, done) =>
             {
                 if (item.isDirectory())
-                    new FolderDeleteRequest { folderManagementNumber = item.managedNumber() }.request(done, failed(done));
+                    new FolderDeleteRequest { folderManagementNumber = item.managedNumber(), complete = complete }.request(done, failed(done));
                 else
-                    new FileDeleteRequest { fileManagementNumber = item.managedNumber() }.request(done, failed(done));
+                    new FileDeleteRequest { fileManagementNumber = item.managedNumber(), complete = complete }.request(done, failed(done));
             });
         }
 

@@ -51,6 +51,8 @@ namespace QuareLin
             FileDataManager.instance.fileCreatedHandler = (item, path) => Dispatcher.InvokeIfRequired(() =>
                 DownloadView.OpenDownloadView(this, new LocalDirectoryItem(Path.GetDirectoryName(path), BrowseLocation.Local), item, reloadLocal));
             ExplorerError.errorHandler = (message) => Dispatcher.InvokeIfRequired(() => BELBELIOMessageBox.Show(message));
+            // The hidden loading window would keep the program open after this one.
+            Closed += (sender, e) => progressWindow?.Close();
 
             localExplorerView.init(BrowseLocation.Local, "");
             remoteExplorerView.init(BrowseLocation.Remote, "");
@@ -89,7 +91,10 @@ namespace QuareLin
         {
             if (loadingCount++ > 0)
                 return;
-            progressWindow = new ProgressWindow { Topmost = topmost };
+            // One window is shown and hidden; a closed one (at logout) is made again.
+            if (progressWindow == null || !WindowUtils.IsOpen(progressWindow))
+                progressWindow = new ProgressWindow();
+            progressWindow.Topmost = topmost;
             progressWindow.Show();
         }
 
@@ -97,8 +102,7 @@ namespace QuareLin
         {
             if (loadingCount == 0 || --loadingCount > 0)
                 return;
-            progressWindow?.Close();
-            progressWindow = null;
+            progressWindow?.Hide();
         }
     }
 }

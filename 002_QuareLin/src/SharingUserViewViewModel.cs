@@ -17,7 +17,7 @@ namespace QuareLin {
         public RelayCommand CancelCommand { get; set; }
         public RelayCommand findCommand { get; set; }
         public ObservableCollection<FolderUserPermission> sharedUsers { get; set; } = new ObservableCollection<FolderUserPermission>();
-        private string _sharedUserId;
+        private string _sharedUserId = "";
         public Action<List<FolderUserPermission>> addSharedUsers;
         public List<string> basicFolderPermissions;
         public long folderManagementNo;

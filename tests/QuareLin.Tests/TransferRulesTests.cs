@@ -1,9 +1,11 @@
+using System.IO;
+using System.Linq;
 using BELBELIO.Common;
 using Xunit;
 
 namespace QuareLin.Tests
 {
-    // QuareLin's own transfer rules that load without WPF.
+    // QuareLin's own transfer and file rules that load without WPF.
     public class TransferRulesTests
     {
         [Fact]
@@ -25,6 +27,24 @@ namespace QuareLin.Tests
         {
             Assert.Equal("text/plain", TransferUtils.getContentType("memo.txt"));
             Assert.Equal("image/png", TransferUtils.getContentType("photo.PNG"));
+        }
+
+        [Fact]
+        public void LocalRenameKeepsAnExtensionTheShownNameHides()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(folder);
+            try
+            {
+                File.WriteAllText(Path.Combine(folder, "a.txt"), "");
+                new FileInfo(Path.Combine(folder, "a.txt")).Rename("b", "a");
+                new FileInfo(Path.Combine(folder, "b.txt")).Rename("c.txt", "b.txt");
+                Assert.Equal(new[] { "c.txt" }, Directory.GetFiles(folder).Select(Path.GetFileName));
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
         }
     }
 }

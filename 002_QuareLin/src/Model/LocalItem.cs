@@ -231,7 +231,7 @@ namespace QuareLin.Model
             }
             else
             {
-                new FileInfo(getPath()).Rename(newName);
+                new FileInfo(getPath()).Rename(newName, getDisplayName());
             }
             shInfo.szDisplayName = newName;
         }

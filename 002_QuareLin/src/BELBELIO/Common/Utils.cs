@@ -103,8 +103,14 @@ namespace BELBELIO.Common
             directory.MoveTo(Path.Combine(directory.Parent.FullName, newName));
         }
 
-        public static void Rename(this FileInfo file, string newName)
+        /// <summary>
+        /// A file shown without its extension (the shell hides known ones) keeps it, as the
+        /// shell's own rename does.
+        /// </summary>
+        public static void Rename(this FileInfo file, string newName, string shownName)
         {
+            if (shownName == Path.GetFileNameWithoutExtension(file.Name))
+                newName += file.Extension;
             file.MoveTo(Path.Combine(file.DirectoryName, newName));
         }
     }
