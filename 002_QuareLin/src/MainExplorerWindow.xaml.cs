@@ -47,12 +47,32 @@ namespace QuareLin
             DataContext = this;
 
             // A placeholder dropped out of the remote list starts the download of its item there;
-            // the download writes its partial file under the placeholder's name and so replaces it.
+            // a file's download writes its partial file under the placeholder's name and so
+            // replaces it, a folder's download removes it.
             FileDataManager.instance.fileCreatedHandler = (item, path) => Dispatcher.InvokeIfRequired(() =>
                 DownloadView.OpenDownloadView(this, new LocalDirectoryItem(Path.GetDirectoryName(path), BrowseLocation.Local), item, reloadLocal));
             ExplorerError.errorHandler = (message) => Dispatcher.InvokeIfRequired(() => BELBELIOMessageBox.Show(message));
+
+            // Placeholders are noticed wherever they are dropped on the fixed drives, but not in
+            // the temp folder, where the library stand-in stages the files before the shell
+            // copies them to the drop.
+            var dropWatchers = DriveInfo.GetDrives().Where(drive => drive.DriveType == DriveType.Fixed && drive.IsReady).Select(drive =>
+            {
+                var watcher = new FileSystemWatcher(drive.RootDirectory.FullName, "*.dormeno") { IncludeSubdirectories = true };
+                watcher.Created += (sender, e) =>
+                {
+                    if (!e.FullPath.StartsWith(Path.GetTempPath(), StringComparison.OrdinalIgnoreCase))
+                        Dispatcher.InvokeIfRequired(() => FileDataManager.instance.CreatedFileDataCheck(e.FullPath));
+                };
+                watcher.EnableRaisingEvents = true;
+                return watcher;
+            }).ToList();
             // The hidden loading window would keep the program open after this one.
-            Closed += (sender, e) => progressWindow?.Close();
+            Closed += (sender, e) =>
+            {
+                progressWindow?.Close();
+                dropWatchers.ForEach(watcher => watcher.Dispose());
+            };
 
             localExplorerView.init(BrowseLocation.Local, "");
             remoteExplorerView.init(BrowseLocation.Remote, "");

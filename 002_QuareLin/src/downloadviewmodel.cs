@@ -776,7 +776,9 @@ namespace QuareLin
 
         /// <summary>
         /// The next item is started before the directory is created. Because ProcessNextItem runs
-        /// StartNext synchronously, the directory is created only after that call returns.
+        /// StartNext synchronously, the directory is created only after that call returns. The
+        /// empty placeholder of a folder dragged out ("C:\Down/A.dormeno") is removed, as a
+        /// file's is in checkDownloadFileStatus.
         /// </summary>
         private void requestCreateFolder(Downloader downloader)
         {
@@ -787,6 +789,11 @@ namespace QuareLin
             if (flag)
             {
                 Directory.CreateDirectory(savePath);
+            }
+            FileInfo placeholder = new FileInfo(string.Format("{0}{1}", savePath, ".dormeno"));
+            if (placeholder.Exists && placeholder.Length == 0L)
+            {
+                placeholder.Delete();
             }
         }
 
