@@ -196,7 +196,9 @@ namespace QuareLin
 
         /// <summary>
         /// Tries the stored session first. When it is rejected, falls back to a normal login with
-        /// the current credentials and the same error handling as DoLogin.
+        /// the current credentials and the same error handling as DoLogin. With 실행 시 비밀번호
+        /// 확인 on, the stored session goes on only once the account password is typed again;
+        /// cancel shows the login window, and a mismatch keeps the dialog open.
         /// </summary>
         public void AutoLogin(object obj)
         {
@@ -204,7 +206,18 @@ namespace QuareLin
                 if (result == true)
                 {
                     System.Windows.Window window = (System.Windows.Window)obj;
-                    loginSuccess(window);
+                    bool passed = !SharedObject.instance.GetBool("SETTING_CHECK_PASSWORD_ACTIVATE", false);
+                    if (!passed)
+                    {
+                        PasswordView.CheckDormeNoUserPassword((passwordWindow, success) =>
+                        {
+                            if (passwordWindow == null) return;
+                            passed = success;
+                            passwordWindow.Close();
+                        });
+                    }
+                    if (passed) loginSuccess(window);
+                    else if (window.IsVisible == false) window.Show();
                 }
                 else
                 {
