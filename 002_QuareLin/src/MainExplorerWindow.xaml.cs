@@ -67,7 +67,8 @@ namespace QuareLin
                 watcher.EnableRaisingEvents = true;
                 return watcher;
             }).ToList();
-            // The hidden loading window would keep the program open after this one.
+            // The hidden loading window would keep the program open after this one; the drop
+            // watchers end with it.
             Closed += (sender, e) =>
             {
                 progressWindow?.Close();
