@@ -14,8 +14,8 @@ namespace BELBELIO.Net
 
 
         public override string subPath(){
-            // faxNumber is put into the path without URL encoding, and sender and count below
-            // likewise.
+            // faxNumber is put into the path without URL encoding; sender and count below are
+            // encoded as query values.
             string path = string.Format("/fax/{0}/receiver/confirm", (faxNumber));
             string param = "";
             // sender and count are optional. Each is added only when non-empty, joined by '&'
@@ -23,17 +23,17 @@ namespace BELBELIO.Net
             // gives "?count=3", and neither adds nothing.
             if (sender != null && sender.Length > 0)
             {
-                param = string.Format("sender={0}", sender);
+                param = string.Format("sender={0}", Uri.EscapeDataString(sender));
             }
             if (count != null && count.Length > 0)
             {
                 if (param.Length > 0)
                 {
-                    param = string.Format("{0}&count={1}", param, count);
+                    param = string.Format("{0}&count={1}", param, Uri.EscapeDataString(count));
                 }
                 else
                 {
-                    param = string.Format("count={0}", count);
+                    param = string.Format("count={0}", Uri.EscapeDataString(count));
                 }
             }
             if (param.Length > 0)

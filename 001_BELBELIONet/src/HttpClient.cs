@@ -772,8 +772,8 @@ namespace BELBELIO.Net
 
 
         /// <summary>
-        /// Shared by all instances and not locked; adds, removes and cancelAllRequest can run on
-        /// different threads.
+        /// Shared by all instances; adds, removes and cancelAllRequest can run on different
+        /// threads, so each takes the list's lock.
         /// </summary>
         static List<WebClient> _clients = new List<WebClient>();
 
@@ -900,29 +900,34 @@ namespace BELBELIO.Net
 
         private void startClient(WebClient client)
         {
-            if (!_clients.Contains(client))
-                _clients.Add(client);
+            lock (_clients)
+                if (!_clients.Contains(client))
+                    _clients.Add(client);
         }
 
         private void completeClient(WebClient client)
         {
-            if (_clients.Contains(client))
-                _clients.Remove(client);
+            lock (_clients)
+                if (_clients.Contains(client))
+                    _clients.Remove(client);
         }
 
         /// <summary>
-        /// Cancels and disposes every in-flight client. Completion handlers may then run on other
-        /// threads and remove from the list while it is being enumerated.
+        /// Cancels and disposes every in-flight client. It walks a copy of the list, since
+        /// completion handlers remove from it, on this thread or others.
         /// </summary>
         public static void cancelAllRequest()
         {
-            foreach (WebClient client in _clients)
+            lock (_clients)
             {
-                client.CancelAsync();
-                client.Dispose();
-            }
+                foreach (WebClient client in _clients.ToArray())
+                {
+                    client.CancelAsync();
+                    client.Dispose();
+                }
 
-            _clients.Clear();
+                _clients.Clear();
+            }
         }
 
         public static bool ValidateServerCertificate(object sender, X509Certificate certificate, X509Chain chain, System.Net.Security.SslPolicyErrors sslPolicyErrors)

@@ -16,9 +16,9 @@ namespace BELBELIO.Net
         public string keywork;
 
         [JsonIgnore]
-        private SearchType searchType;
+        public SearchType searchType;
         [JsonIgnore]
-        private SearchLocation searchLocaltion;
+        public SearchLocation searchLocaltion;
         public string type
         {
             get

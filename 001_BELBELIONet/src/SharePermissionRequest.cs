@@ -30,10 +30,9 @@ namespace BELBELIO.Net
             SharePermissionRequest request = new SharePermissionRequest();
             request.folderManagementNumber = folderManagementId;
             SharePermissionResponse response = request.requestSync();
-            if (response != null && response.isSuccess())
+            // A folder that is not shared may come without its folderCnrs block or role list.
+            if (response != null && response.isSuccess() && response.folder?.folderCnrs?.folderCnrsRoles != null)
             {
-                // This assumes folder, folderCnrs and folderCnrsRoles are all present whenever the
-                // response reports success.
                 foreach (SharePermissionResponse.FolderCnrsRoles role in response.folder.folderCnrs.folderCnrsRoles) {
                     permissionlist.Add(role.cnrsAuthorCode);
                 }

@@ -64,7 +64,7 @@ namespace BELBELIOServer
                 folder = new
                 {
                     usId = n.owner.no, shared = root != null, encOwnerId = n.owner.encId, folderManagementNumber = n.id.ToString(), folderCommonOwnershipManagementNumber = commonNo,
-                    folderCnrs = new
+                    folderCnrs = root == null ? null : new
                     {
                         folderManagementNumber = n.id, folderCommonOwnershipManagementNumber = commonNo,
                         folderCnrsRoles = roles.Select(r => new { folderCnrsManageNo = commonNo, usid = c.user.no, cnrsAuthorCode = r, register = n.owner.no }).ToList()

@@ -81,6 +81,9 @@ namespace QuareLin.Tests
             long file = Api.Store(Api.NewFolder("Search"), "Invoice-March.pdf", new byte[] { 1 });
             var found = Api.Ok<ItemsResponse>(new SearchRequest { keywork = "invoice-m" }.request).folderItems;
             Assert.Equal(file, found.Single().id);
+            Api.Ok<BELBELIOResponse>(new TagRegistRequest { managementNumber = file, tag = "march" }.request);
+            var tagged = Api.Ok<ItemsResponse>(new SearchRequest { searchType = SearchType.Tag, tag = "march" }.request).folderItems;
+            Assert.Equal(file, tagged.Single().id);
 
             Api.LogIn("kim");
             Assert.Empty(Api.Ok<ItemsResponse>(new SearchRequest { keywork = "invoice-m" }.request).folderItems);

@@ -46,6 +46,7 @@ namespace QuareLin.Tests
             Api.LogIn();
             Assert.Equal("lee", Api.Ok<IDResponse>(new FaxReceiverRequest { faxNumber = "0212345678", sender = "0511112222" }.request).id);
             Assert.Equal("kim", Api.Ok<IDResponse>(new FaxReceiverRequest { faxNumber = "0212345678", count = "3" }.request).id);
+            Assert.Equal("lee", Api.Ok<IDResponse>(new FaxReceiverRequest { faxNumber = "0212345678", sender = "R&D 본부", count = "2" }.request).id);
             Api.Fails<IDResponse>("36002", new FaxReceiverRequest { faxNumber = "0299999999" }.request);
 
             Api.Ok<BELBELIOResponse>(new FaxCheckRequest { faxReceiptNumber = "FX-2024-0001" }.request);

@@ -47,6 +47,21 @@ namespace QuareLin.Tests
         }
 
         [Fact]
+        public void CancelAllRequestEndsEveryRequestInFlight()
+        {
+            Api.LogIn();
+            var answers = new List<System.Threading.Tasks.Task<ItemsResponse>>();
+            for (int i = 0; i < 20; i++)
+            {
+                var done = new System.Threading.Tasks.TaskCompletionSource<ItemsResponse>();
+                new ItemsRequest { folderType = FolderType.MyFolderAll }.request(r => done.TrySetResult(r), m => done.TrySetResult(null));
+                answers.Add(done.Task);
+            }
+            HttpClient.cancelAllRequest();
+            Assert.True(System.Threading.Tasks.Task.WaitAll(answers.ToArray(), 20000));
+        }
+
+        [Fact]
         public void WrongPasswordAnswersALoginCode()
         {
             SharedObject.instance.CurrentSession = null;

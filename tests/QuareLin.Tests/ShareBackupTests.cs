@@ -14,6 +14,7 @@ namespace QuareLin.Tests
         {
             string leeId = Api.LogIn("lee").userId;
             string kimId = Api.LogIn("kim").userId;
+            Assert.Empty(SharePermissionRequest.getFolderPermission(Api.NewFolder("NotShared")));
             FolderItem team = Api.List(FolderType.MyFolderAll).Single(i => i.name == "Team");
             Assert.Equal("2", team.folderType);
             long folder = team.id;
