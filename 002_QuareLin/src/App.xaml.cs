@@ -32,6 +32,7 @@ namespace QuareLin
             if (!Mutex.WaitOne(TimeSpan.Zero, true))
             {
                 Application.Current.Shutdown();
+                return;
             }
 
             Logging.LogFormat = " ${time} ${logLevel}  ${logMessage}";

@@ -195,8 +195,8 @@ namespace QuareLin
 					{
 						SharedObject.instance.SetProtectedString("LAST_LOGIN_USER_ID", CurrentUser.UserName);
 					}
-					// The session is kept and persisted only under auto-login. Saving the ID is a
-					// separate setting.
+					// The session is persisted only under auto-login; requestLogin has already set
+					// CurrentSession. Saving the ID is a separate setting.
 					if (SharedObject.instance.GetBool("SETTING_USE_AUTO_LOGIN", false))
 					{
 						SharedObject.instance.CurrentSession = response.session;

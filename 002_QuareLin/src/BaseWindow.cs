@@ -15,9 +15,10 @@ namespace QuareLin
 
         public BaseWindow()
         {
-            // This subscribes to a static event that keeps the window reachable, so the finalizer
-            // unsubscribe cannot run while the subscription stands.
+            // The static event would keep the window reachable, so a closed window leaves it
+            // here; the finalizer could not run while the subscription stands.
             HttpClient.sessionHandler += SessionCompleted;
+            Closed += (sender, e) => HttpClient.sessionHandler -= SessionCompleted;
         }
 
         ~BaseWindow()

@@ -27,10 +27,12 @@ namespace QuareLin
         }
         public void OnWindowClosed(object sender, EventArgs e)
         {
-            view.Owner.Activate();
-            view.DataContext = null;
-            // Clearing the static reference lets the next open create a new window.
-            view = null;
+            Owner.Activate();
+            DataContext = null;
+            // Clearing the static reference lets the next open create a new window; a close
+            // request may already have cleared it, or a newer window may hold it.
+            if (view == this)
+                view = null;
         }
         public static void OpenDownloadView(Window parent, LocalDirectoryItem targetDirectory, RemoteItem item, Action<bool> action = null)
         {

@@ -435,6 +435,12 @@ namespace QuareLin
           }
         }
       }
+      catch (WebException error)
+      {
+        state = TransferState.Error;
+        this.Completed(this, new ErrorEventArgs() { Message = error.Message, Code = -100 });
+        return;
+      }
       catch (IOException error)
       {
         state = TransferState.Error;
@@ -489,7 +495,15 @@ namespace QuareLin
               }
               catch (Exception ex)
               {
+                // A failed read or write ends the download as failed, unless it was stopped; the
+                // partial file keeps its .dormeno name.
                 Logging.logMessage(ex.Message);
+                if (!stop)
+                {
+                  state = TransferState.Error;
+                  this.Completed(this, new ErrorEventArgs() { Message = ex.Message, Code = -100 });
+                }
+                return;
               }
               sw.Stop();
             }

@@ -187,7 +187,8 @@ namespace QuareLin
         if (value)
         {
           roles.Add(EnumUtils.toStringValue(FolderPermissionType.PREVIEW));
-          roles.Add(EnumUtils.toStringValue(FolderPermissionType.read_comment));
+          if (!allowComment)
+            roles.Add(EnumUtils.toStringValue(FolderPermissionType.read_comment));
         }
         else
         {

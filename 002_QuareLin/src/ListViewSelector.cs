@@ -503,7 +503,8 @@ namespace QuareLin
         }
 
         /// <summary>
-        /// Selects every generated container that meets the area and deselects the rest. Items
+        /// Selects every generated container that meets the area and deselects those that met
+        /// only the previous area, so a selection held before a Ctrl or Shift drag stays. Items
         /// without a container, for example virtualized ones, keep their state.
         /// </summary>
         sealed class ItemsControlSelector
@@ -543,7 +544,7 @@ namespace QuareLin
                         {
                             Selector.SetIsSelected(element, true);
                         }
-                        else
+                        else if (elementArea.IntersectsWith(previousArea))
                         {
                             Selector.SetIsSelected(element, false);
                         }
@@ -666,13 +667,13 @@ namespace QuareLin
 
             double CalculateOffset(int startIndex, int endIndex)
             {
-                return itemHeight;
+                return (endIndex - startIndex) * itemHeight;
             }
 
             /// <summary>
             /// With CanContentScroll the vertical change counts items, not pixels, so it is
-            /// replaced by itemHeight in the direction of the scroll. Horizontal change passes
-            /// through as is.
+            /// replaced by the items scrolled times itemHeight. Horizontal change passes through
+            /// as is.
             /// </summary>
             void OnScrollChanged(object sender, ScrollChangedEventArgs e)
             {

@@ -30,6 +30,7 @@ namespace QuareLin
             if (depth == 0 && callback != null)
             {
                 callback(new ObservableCollection<QuareLin.Model.BELBELIOItem>(), 0);
+                return;
             }
             var subItems = ((Model.LocalDirectoryItem)parent).loadSubFolder(directoryOnly, displayType);
 
@@ -62,6 +63,8 @@ namespace QuareLin
                     // thread.
                     t.ContinueWith((tsk) =>
                     {
+                        // Files have no children to load, so rItems stays null for them.
+                        if (rItems == null) return;
                         foreach (var rItem in rItems)
                         {
                             ((Model.LocalDirectoryItem)item).Items.Add(rItem);

@@ -67,6 +67,7 @@ namespace QuareLin
 
         private bool _toggleButtonClicked = false;
         private Task toggleButtonTask;
+        private System.Threading.CancellationTokenSource toggleButtonCancel;
 
         public ObservableCollection<string> loginInfoItems { get; set; } = new ObservableCollection<string>();
 
@@ -90,7 +91,8 @@ namespace QuareLin
                 // button works again after the list closed by other means.
                 if (!_IsDropDownOpen)
                 {
-                    toggleButtonTask = Task.Delay(1000).ContinueWith((t) => { _toggleButtonClicked = false; });
+                    toggleButtonCancel = new System.Threading.CancellationTokenSource();
+                    toggleButtonTask = Task.Delay(1000, toggleButtonCancel.Token).ContinueWith((t) => { _toggleButtonClicked = false; }, TaskContinuationOptions.OnlyOnRanToCompletion);
                 }
                 NotifyPropertyChanged("IsDropDownOpen");
                 // buttonImage depends on IsDropDownOpen, so its binding must be refreshed too.
@@ -151,7 +153,7 @@ namespace QuareLin
             {
                 try
                 {
-                    toggleButtonTask.Dispose();
+                    toggleButtonCancel.Cancel();
                 }catch(Exception)
                 {
                 }

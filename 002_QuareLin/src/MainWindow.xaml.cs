@@ -119,6 +119,11 @@ namespace QuareLin
 
             UserIdsRequest request = new UserIdsRequest();
             request.request((response) => {
+                    if (!response.isSuccess())
+                    {
+                        MessageBox.Show(response.message);
+                        return;
+                    }
                     User _user = response.user;
                     MessageBox.Show(_user.name + "외 " + _user.users.Count.ToString() + "명");
                 }, (msg) => {

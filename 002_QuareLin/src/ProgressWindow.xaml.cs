@@ -30,6 +30,8 @@ namespace QuareLin
             _Timer.Interval = TimeSpan.FromMilliseconds(33);
             _Timer.Tick += Timer_Tick;
             _Timer.Start();
+            // A running timer keeps the window alive through Tick, so it stops when the window closes.
+            Closed += (sender, e) => _Timer.Stop();
 
             // The XAML binds to Value on this window, so it must be its own DataContext.
             DataContext = this;

@@ -308,6 +308,8 @@ namespace QuareLin
                     foreach (var folder in children)
                     {
                         var subitems = GetItemsSync(folder, displayType, depth - 1);
+                        // A folder whose listing got no response is left without children.
+                        if (subitems == null) continue;
                         foreach (var item in subitems)
                         {
                             folder.Items.Add(item);

@@ -8,11 +8,7 @@ namespace QuareLin
     /// </summary>
     public class TreeListView : TreeView
     {
-        /// <summary>
-        /// Metadata default is null for a bool property, so reading AllowsColumnReorder before it
-        /// is set can fail the cast or registration.
-        /// </summary>
-        public static readonly DependencyProperty AllowsColumnReorderProperty = DependencyProperty.Register("AllowsColumnReorder", typeof(bool), typeof(TreeListView), new UIPropertyMetadata(null));
+        public static readonly DependencyProperty AllowsColumnReorderProperty = DependencyProperty.Register("AllowsColumnReorder", typeof(bool), typeof(TreeListView), new UIPropertyMetadata(false));
         public static readonly DependencyProperty ColumnsProperty = DependencyProperty.Register("Columns", typeof(GridViewColumnCollection), typeof(TreeListView), new UIPropertyMetadata(null));
         
         static TreeListView()

@@ -1008,12 +1008,15 @@ namespace QuareLin
                 bool flag3 = messageBoxResult == MessageBoxResult.OK;
                 if (flag3)
                 {
+                    // Taken before removeAllItems clears it, and read once since the download
+                    // thread may clear it too.
+                    Downloader currentDownloadFile = this._currentDownloadFile;
                     this.removeAllItems();
                     Logging.logMessage("Close Child Window", 2);
-                    bool flag4 = this._currentDownloadFile != null;
+                    bool flag4 = currentDownloadFile != null;
                     if (flag4)
                     {
-                        this._currentDownloadFile.StopDownload();
+                        currentDownloadFile.StopDownload();
                     }
                     bool flag5 = this.downloadThread != null;
                     if (flag5)

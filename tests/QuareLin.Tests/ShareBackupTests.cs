@@ -48,6 +48,17 @@ namespace QuareLin.Tests
         }
 
         [Fact]
+        public void CommentTurnedOffAfterPreviewLeavesNoCommentRole()
+        {
+            var user = new QuareLin.FolderUserPermission();
+            user.allowComment = true;
+            user.allowPreview = true;
+            user.allowComment = false;
+            Assert.False(user.allowComment);
+            Assert.True(user.allowPreview);
+        }
+
+        [Fact]
         public void BackupStoreCopiesOrMovesIntoTheBackupTreeAndCountsItsBytes()
         {
             Api.LogIn("lee");

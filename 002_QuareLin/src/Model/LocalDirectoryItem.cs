@@ -270,6 +270,9 @@ namespace QuareLin.Model
 			Items.Remove(oldItem);
 
 			var newItem = getSubFolder(directoryOnly, displayType, newPath);
+			// Gone again before it could be read, so only the old entry leaves the listing.
+			if (newItem == null)
+				return;
 			Items.Add(newItem);
 			if (directoryOnly)
 			{
@@ -513,6 +516,11 @@ namespace QuareLin.Model
 				
 				IntPtr ppv = IntPtr.Zero;
 				int hr = shellFolder.EnumObjects(IntPtr.Zero, shcontf, out ppv);
+				// An inaccessible folder yields no enumerator and is skipped.
+				if (ppv == IntPtr.Zero)
+				{
+					return;
+				}
 				enumIDList = (ShellAPI.IEnumIDList)Marshal.GetTypedObjectForIUnknown(ppv, typeof(ShellAPI.IEnumIDList));
 
 				if (hr != 0)

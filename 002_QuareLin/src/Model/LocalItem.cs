@@ -175,7 +175,8 @@ namespace QuareLin.Model
                 {
                     if (ic != null)
                     {
-                        icon = loadBitmap(ic.ToBitmap());
+                        using (System.Drawing.Bitmap bitmap = ic.ToBitmap())
+                            icon = loadBitmap(bitmap);
                         iconList.Add($"{shInfo.iIcon}", icon);
                     }
                     DestroyIcon(intIcon);

@@ -102,8 +102,8 @@ namespace QuareLin.Model
         }
 
         /// <summary>
-        /// Builds a folder with an explicit kind; the type is always forced to "D". An empty path
-        /// falls back to %TEMP%\dormenotmp for the shell lookup. Icon loading failures are logged,
+        /// Builds a folder with an explicit kind; the type is always forced to "D". path is the
+        /// server's, so the shell lookup uses %TEMP%\dormenotmp. Icon loading failures are logged,
         /// not thrown, so the item is still created.
         /// </summary>
         public RemoteItem(RemoteItem parent, String name, String path, RemoteFolderType folderType, bool directoryOnly, DisplayType displayType = DisplayType.List) : base(BrowseLocation.Remote, displayType, parent)
@@ -120,10 +120,8 @@ namespace QuareLin.Model
 
             try
             {
-                if (path.Length == 0) {
-                    path = System.IO.Path.GetTempPath();
-                    path = System.IO.Path.Combine(path, "dormenotmp");
-                }
+                path = System.IO.Path.GetTempPath();
+                path = System.IO.Path.Combine(path, "dormenotmp");
 
                 loadFileInfo(path);
             }
@@ -157,7 +155,7 @@ namespace QuareLin.Model
             try { loadFileInfo(path); }
             catch (Exception error) { Logging.logMessage(error.ToString(), 2); }
 
-            this.isHidden = false;
+            this.isHidden = isHidden;
         }
 
         /// <summary>
