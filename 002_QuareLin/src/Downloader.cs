@@ -51,7 +51,9 @@ namespace QuareLin
       set
       {
         _state = value;
-        if (parent != null && parent.downloadItem.isDirectory() && parent.state != TransferState.Error && parent.state != value)
+        // A folder is done only once all its children are.
+        if (parent != null && parent.downloadItem.isDirectory() && parent.state != TransferState.Error && parent.state != value
+          && (value != TransferState.Done || parent.Children.TrueForAll(child => child.state == TransferState.Done)))
         {
           parent.state = value;
         }
@@ -484,7 +486,7 @@ namespace QuareLin
                   fs.Write(buffer, 0, bytesRead);
 
                   totalBytesRead += bytesRead;
-                  float speed = ((float)totalBytesRead / (float)sw.Elapsed.TotalSeconds);
+                  float speed = ((float)(totalBytesRead - start) / (float)sw.Elapsed.TotalSeconds);
 
                   OnProgressChanged(new BELBELIODownloadProgressChangedEventArgs(totalBytesRead, size, (long)speed, sw.Elapsed.TotalSeconds));
                   this.pauseLock.Wait();

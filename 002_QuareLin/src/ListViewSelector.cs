@@ -459,6 +459,14 @@ namespace QuareLin
         {
             StopSelection();
 
+            // A list not yet registered stops waiting for its template.
+            this.listView.Loaded -= this.OnListViewLoaded;
+            if (registerTimer != null)
+            {
+                registerTimer.Stop();
+                registerTimer = null;
+            }
+
             this.listView.PreviewMouseLeftButtonDown -= this.OnPreviewMouseLeftButtonDown;
             this.listView.MouseLeftButtonUp -= this.OnMouseLeftButtonUp;
             this.listView.MouseMove -= this.OnMouseMove;

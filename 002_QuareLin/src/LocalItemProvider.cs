@@ -109,6 +109,9 @@ namespace QuareLin
 
                 uint FILE_ATTRIBUTE_DIRECTORY = 0x00000010;
                 ShellAPI.SHGetFileInfo(networkPIDL, FILE_ATTRIBUTE_DIRECTORY, ref networkShInfo, (uint)System.Runtime.InteropServices.Marshal.SizeOf(networkShInfo), flags);
+                // Only the names read into networkShInfo are kept; the ID list is freed.
+                System.Runtime.InteropServices.Marshal.FreeCoTaskMem(networkPIDL);
+                networkPIDL = IntPtr.Zero;
                 this.GetItems(root, displayType, (result, parentNo) =>
                 {
                     root.Items = result;

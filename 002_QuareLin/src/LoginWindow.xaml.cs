@@ -175,8 +175,8 @@ namespace QuareLin
         //Auto Update ..
         private void AutoUpdaterOnCheckForUpdateEvent(UpdateInfoEventArgs args)
         {
-            // A null result, the no-update case and a declined non-mandatory update go on to set
-            // up the login window.
+            // A null result, the no-update case and a declined or failed non-mandatory update go
+            // on to set up the login window.
             if (args != null)
             {
                 if (args.IsUpdateAvailable)
@@ -196,17 +196,20 @@ namespace QuareLin
                         try
                         {
                             // Shuts down after a successful download so the installer can run. A
-                            // mandatory update whose download fails also exits, so the current
-                            // version cannot stay in use.
+                            // mandatory update whose download fails or throws also exits, so the
+                            // current version cannot stay in use.
                             if (AutoUpdater.DownloadUpdate())
                             {
                                 System.Windows.Application.Current.Shutdown();
                             }
                             else if (args.Mandatory) { System.Windows.Application.Current.Shutdown(); }
+                            else { setupLogin(); }
                         }
                         catch (Exception exception)
                         {
                             BELBELIOMessageBox.Show("Alert", exception.Message);
+                            if (args.Mandatory) { System.Windows.Application.Current.Shutdown(); }
+                            else { setupLogin(); }
                         }
                     }
                     else if (!args.Mandatory)

@@ -146,6 +146,7 @@ namespace QuareLin
                     MessageBox.Show(response.message);
                 }, (string msg) =>
                 {
+                    MessageBox.Show(msg);
                 });
             }
             

@@ -338,7 +338,7 @@ namespace QuareLin
         
         /// <summary>
         /// Every entry in items must be a RemoteItem, or the cast throws. A false result from any
-        /// item abandons the staged batch, and downloadList stays as it was.
+        /// item abandons the staged batch, and downloadList and the counts stay as they were.
         /// </summary>
         public void addDownloadFiles(LocalDirectoryItem localFolder, List<BELBELIOItem> items)
         {
@@ -352,6 +352,10 @@ namespace QuareLin
                 {
                     if (!this.addDownloadFile(0, localFolder, (RemoteItem)enumerator.Current, null))
                     {
+                        // The abandoned batch leaves the summary as it was before.
+                        this.fileCount -= this.appendFileCount;
+                        this.folderCount -= this.appendFolderCount;
+                        this.totalDownloadSize -= this.appendingDownloadList.Where(d => !d.isFolder).Sum(d => d.size);
                         return;
                     }
                 }

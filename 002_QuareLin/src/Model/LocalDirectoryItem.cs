@@ -461,6 +461,11 @@ namespace QuareLin.Model
 				    shcontf |= ShellAPI.SHCONTF.SHCONTF_NONFOLDERS;
 				IntPtr ppv = IntPtr.Zero;
 				int hr = shellFolder.EnumObjects(IntPtr.Zero, shcontf, out ppv);
+				// An inaccessible folder yields no enumerator and holds no such child.
+				if (ppv == IntPtr.Zero)
+				{
+					return subFolder;
+				}
 				enumIDList = (ShellAPI.IEnumIDList)Marshal.GetTypedObjectForIUnknown(ppv, typeof(ShellAPI.IEnumIDList));
 
 				if (hr != 0)
@@ -475,11 +480,14 @@ namespace QuareLin.Model
 				{
 					// The child ID is relative, so it is combined with this folder's PIDL to
 					// compare full paths.
-					string myPath = pathFromPIDL(ShellAPI.ILCombine(pIDL, childPIDL));
+					IntPtr fullPIDL = ShellAPI.ILCombine(pIDL, childPIDL);
+					string myPath = pathFromPIDL(fullPIDL);
+					Marshal.FreeCoTaskMem(fullPIDL);
 
 					if (myPath == path)
 					{
 						subFolder = addSubItemFromPIDL(childPIDL, directoryOnly, displayType);
+						Marshal.FreeCoTaskMem(childPIDL);
 						break;
 					}
 					Marshal.FreeCoTaskMem(childPIDL);

@@ -314,7 +314,7 @@ namespace QuareLin.Model
                             {
                                 _typeNameCache.Add(normalKey, shInfo.szTypeName);
                             }
-                            _iconCache.Add(normalKey, icon);
+                            _iconCache[normalKey] = icon;
                         }
                         if (_iconCache.TryGetValue(selectKey, out image))
                         {
@@ -323,7 +323,7 @@ namespace QuareLin.Model
                         else
                         {
                             selectedIcon = new BitmapImage(new Uri("/Resources/열린폴더.ico", UriKind.RelativeOrAbsolute));
-                            _iconCache.Add(selectKey, selectedIcon);
+                            _iconCache[selectKey] = selectedIcon;
                         }
                         return;
                     }
@@ -335,7 +335,7 @@ namespace QuareLin.Model
                     path = System.IO.Path.Combine(path, String.Format("TF{0}", key));
                     if (File.Exists(path) == false)
                     {
-                        File.Create(path);
+                        File.Create(path).Dispose();
                     }
                 }
 
@@ -368,8 +368,9 @@ namespace QuareLin.Model
                     {
                         if (icon != null)
                         {
-                            this.icon = loadBitmap(icon.ToBitmap());
-                            _iconCache.Add(key, this.icon);
+                            using (System.Drawing.Bitmap bitmap = icon.ToBitmap())
+                                this.icon = loadBitmap(bitmap);
+                            _iconCache[key] = this.icon;
                         }
                         DestroyIcon(hIcon);
                         hIcon = IntPtr.Zero;
@@ -745,7 +746,7 @@ namespace QuareLin.Model
         public void setFolderType(RemoteFolderType folderType)
         {
             this.folderType = folderType;
-            loadFileInfo(folderItem.path);
+            loadFileInfo(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "dormenotmp"));
         }
 
         /// <summary>
