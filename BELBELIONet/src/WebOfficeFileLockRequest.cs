@@ -8,8 +8,7 @@ namespace BELBELIO.Net
         {
             // "/weboffice" is prefixed to the base path, so this request follows any change to the
             // base route.
-            string path = String.Format("/weboffice{0}", base.subPath());
-            return path;
+            return String.Format("/weboffice{0}", base.subPath());
         }
     }
 }

@@ -7,8 +7,7 @@ namespace BELBELIO.Net
         public override string subPath()
         {
             // This prefixes the base rename path with "/weboffice".
-            string path = String.Format("/weboffice{0}", base.subPath());
-            return path;
+            return String.Format("/weboffice{0}", base.subPath());
         }
     }
 }
