@@ -57,14 +57,14 @@ namespace BELBELIO.Net
             }
 
 
-            List<string> typeList = new List<string>();
+            List<string> requiredCodes = new List<string>();
             foreach (FolderPermissionType type in types)
             {
-                typeList.Add(type.toStringValue());
+                requiredCodes.Add(type.toStringValue());
             }
             // This is an all-of check: one missing code rejects the whole request. An empty types
             // list returns true once the user has any permission at all.
-            foreach (string code in typeList)
+            foreach (string code in requiredCodes)
             {
                 if (!permissions.Contains(code))
                 {
@@ -93,16 +93,16 @@ namespace BELBELIO.Net
                 // of codes.
                 foreach (ShareMembersResponse.FolderCnrsUserRole role in response.folderCnrsUserRole)
                 {
-                    List<string> value;
+                    List<string> roleCodes;
                     // A duplicate role code for the same user is added again; it is not
                     // deduplicated.
-                    permissionDict.TryGetValue(role.encOwnerId, out value);
-                    if (value == null)
+                    permissionDict.TryGetValue(role.encOwnerId, out roleCodes);
+                    if (roleCodes == null)
                     {
-                        value = new List<string>();
-                        permissionDict.Add(role.encOwnerId, value);
+                        roleCodes = new List<string>();
+                        permissionDict.Add(role.encOwnerId, roleCodes);
                     }
-                    value.Add(role.cnrsAuthorCode);
+                    roleCodes.Add(role.cnrsAuthorCode);
                 }
 
                 List<string> permissions;
