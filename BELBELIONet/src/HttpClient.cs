@@ -120,7 +120,7 @@ namespace BELBELIO.Net
         /// Builds the header set for one request; the Authorization header is added only while a
         /// session exists.
         /// </summary>
-        private static WebHeaderCollection getHeaders(Dictionary<string, string> additaionalHeaders)
+        private static WebHeaderCollection getHeaders(Dictionary<string, string> additionalHeaders)
         {
             WebHeaderCollection headers = new WebHeaderCollection();
             headers["Content-Type"] = contentType;
@@ -128,13 +128,13 @@ namespace BELBELIO.Net
             if (hasSession())
                 headers.Add("Authorization", String.Format(Constants.authorizationString, sessionId(), Constants.certificationId, Constants.certificationKey));
 
-            if (additaionalHeaders != null)
+            if (additionalHeaders != null)
             {
-                foreach (var key in additaionalHeaders.Keys)
+                foreach (var key in additionalHeaders.Keys)
                 {
                     // Add throws on a duplicate key within the same dictionary pass, but for an
                     // existing header name it appends a second value instead.
-                    headers.Add(key, additaionalHeaders[key]);
+                    headers.Add(key, additionalHeaders[key]);
                 }
             }
 
@@ -145,20 +145,20 @@ namespace BELBELIO.Net
         /// Same Authorization and extra headers as getHeaders, as a plain dictionary without
         /// Content-Type, for a browser control.
         /// </summary>
-        public static Dictionary<string, object> getBrowserHeader(Dictionary<string, string> additaionalHeaders = null)
+        public static Dictionary<string, object> getBrowserHeader(Dictionary<string, string> additionalHeaders = null)
         {
             Dictionary<string, object> headers = new Dictionary<string, object>();
 
             if (hasSession())
                 headers.Add("Authorization", String.Format(Constants.authorizationString, sessionId(), Constants.certificationId, Constants.certificationKey));
 
-            if (additaionalHeaders != null)
+            if (additionalHeaders != null)
             {
-                foreach (var key in additaionalHeaders.Keys)
+                foreach (var key in additionalHeaders.Keys)
                 {
                     // Dictionary.Add throws ArgumentException if an extra header repeats
                     // Authorization.
-                    headers.Add(key, additaionalHeaders[key]);
+                    headers.Add(key, additionalHeaders[key]);
                 }
             }
 
