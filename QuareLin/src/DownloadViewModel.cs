@@ -258,16 +258,14 @@ namespace QuareLin
             get
             {
                 Downloader downloader = this._currentDownloadFile;
-                string result;
                 if (downloader != null)
                 {
-                    result = downloader.fileName;
+                    return downloader.fileName;
                 }
                 else
                 {
-                    result = "";
+                    return "";
                 }
-                return result;
             }
         }
 
@@ -435,22 +433,21 @@ namespace QuareLin
                 }
                 // Folder paths nest under the parent's path, for example "C:\Down" plus "A" gives
                 // "C:\Down/A", and "B" below it gives "C:\Down/A/B".
-                string savePath = string.Format("{0}/{1}", (parent == null) ? localFolder.Path : parent.savePath, file.Name);
-                downloader.savePath = savePath;
+                downloader.savePath = string.Format("{0}/{1}", (parent == null) ? localFolder.Path : parent.savePath, file.Name);
                 downloader.IsExpanded = true;
                 this.appendFolderCount++;
                 this.folderCount++;
                 // Fetches one level of children synchronously. A null result is treated as a
                 // server communication failure.
-                ObservableCollection<BELBELIOItem> itemsSync = new RemoteItemProvider(false).GetItemsSync(file, DisplayType.List, 1);
-                if (itemsSync == null)
+                ObservableCollection<BELBELIOItem> children = new RemoteItemProvider(false).GetItemsSync(file, DisplayType.List, 1);
+                if (children == null)
                 {
                     
                     BELBELIOMessageBox.Show("일시적으로 서버와 통신이 불안정합니다.\n잠시 후 이용하세요.");
                     this.OnRequestClose(this.view, new EventArgs());
                     return false;
                 }
-                foreach (RemoteItem remoteItem in itemsSync)
+                foreach (RemoteItem remoteItem in children)
                 {
                     if (!this.addDownloadFile(level + 1, localFolder, remoteItem, downloader))
                     {
@@ -468,8 +465,7 @@ namespace QuareLin
                     this.totalDownloadSize += downloader.size;
                     // A file's savePath is the directory it goes into, not the file path. The file
                     // name is appended in checkDownloadFileStatus.
-                    string savePath2 = string.Format("{0}", localFolder.Path);
-                    downloader.savePath = savePath2;
+                    downloader.savePath = string.Format("{0}", localFolder.Path);
                 }
                 this.appendingDownloadList.Add(downloader);
                 this.appendingTreeViewItems.Add(downloader);
@@ -481,8 +477,7 @@ namespace QuareLin
                     this.appendFileCount++;
                     this.fileCount++;
                     this.totalDownloadSize += downloader.size;
-                    string savePath3 = string.Format("{0}", parent.savePath);
-                    downloader.savePath = savePath3;
+                    downloader.savePath = string.Format("{0}", parent.savePath);
                 }
                 this.appendingDownloadList.Add(downloader);
                 parent.add(downloader);
@@ -527,11 +522,11 @@ namespace QuareLin
             {
                 // If the current item is no longer in the list, IndexOf gives -1 and the walk
                 // restarts at index 0.
-                int num = this.downloadList.IndexOf(this._currentDownloadFile);
-                if (this.downloadList.Count > num + 1)
+                int index = this.downloadList.IndexOf(this._currentDownloadFile);
+                if (this.downloadList.Count > index + 1)
                 {
-                    num++;
-                    result = this.downloadList.ElementAt(num);
+                    index++;
+                    result = this.downloadList.ElementAt(index);
                 }
                 else
                 {
@@ -557,28 +552,25 @@ namespace QuareLin
         [Obsolete]
         public void StartDownload(Downloader downloader)
         {
-            int num = 0;
-            object lockObject = this._lockObject;
-            lock (lockObject)
+            int queuedCount = 0;
+            lock (this._lockObject)
             {
-                num = this.downloadList.Count;
+                queuedCount = this.downloadList.Count;
                 SharedObject.instance.nowDownloading = true;
             }
-            if (num != 0)
+            if (queuedCount != 0)
             {
                 try
                 {
-                    ThreadStart start = new ThreadStart(downloader.startDownload);
                     downloader.Completed += new EventHandler(this.Completed);
                     downloader.ResumablityChanged += new EventHandler<BELBELIODownloadStatusChangedEventArgs>(this.ResumablityChanged);
                     downloader.ProgressChanged += new EventHandler<BELBELIODownloadProgressChangedEventArgs>(this.ProgressChanged);
-                    Thread thread = new Thread(start)
+                    Thread thread = new Thread(new ThreadStart(downloader.startDownload))
                     {
                         Name = downloader.fileName
                     };
                     this.unitDownloadSize = downloader.size;
-                    lockObject = this._lockObject;
-                    lock (lockObject)
+                    lock (this._lockObject)
                     {
                         this._activeDownloadCount++;
                     }
@@ -624,34 +616,30 @@ namespace QuareLin
         /// </summary>
         protected bool checkDownloadFileStatus(Downloader downloader)
         {
-            string savePath = downloader.savePath;
-            string arg = string.Format("{0}/{1}", savePath, downloader.fileName);
-            string str = string.Format("{0}{1}", arg, ".dormeno");
-            FileInfo fileInfo = new FileInfo(arg);
+            string targetPath = string.Format("{0}/{1}", downloader.savePath, downloader.fileName);
+            string partialPath = string.Format("{0}{1}", targetPath, ".dormeno");
+            FileInfo targetFile = new FileInfo(targetPath);
             // Zero-length leftovers are deleted first, so an empty target or partial file never
             // triggers a prompt.
-            bool flag = fileInfo.Exists && fileInfo.Length == 0L;
-            if (flag)
+            if (targetFile.Exists && targetFile.Length == 0L)
             {
-                fileInfo.Delete();
-                fileInfo = new FileInfo(arg);
+                targetFile.Delete();
+                targetFile = new FileInfo(targetPath);
             }
-            FileInfo fileInfo2 = new FileInfo(str);
-            bool flag2 = fileInfo2.Exists && fileInfo2.Length == 0L;
-            if (flag2)
+            FileInfo partialFile = new FileInfo(partialPath);
+            if (partialFile.Exists && partialFile.Length == 0L)
             {
-                fileInfo2.Delete();
-                fileInfo2 = new FileInfo(str);
+                partialFile.Delete();
+                partialFile = new FileInfo(partialPath);
             }
             // A complete file takes precedence over a partial one. Here "O" means overwrite, "N"
             // means create new, and any other result skips the file.
-            if (fileInfo.Exists)
+            if (targetFile.Exists)
             {
                 if (this.applyAllCompleteDownloadType)
                 {
                     downloader.fileWriteSate = this.fileCompleteDownloadType;
-                    bool flag3 = this.fileCompleteDownloadType != FileWriteSate.SKIP;
-                    if (flag3)
+                    if (this.fileCompleteDownloadType != FileWriteSate.SKIP)
                     {
                         return true;
                     }
@@ -659,20 +647,17 @@ namespace QuareLin
                     return false;
                 }
                 string message = "파일명 : " + downloader.fileName;
-                string message2 = "동일한 이름의 파일이 있습니다\n덮어쓰시겠습니까?";
-                Dictionary<string, object> dictionary = FileExistMessageBox.Show(message, message2, FileMessageBoxActionType.DOWNLOAD);
-                this.applyAllCompleteDownloadType = (bool)dictionary["APPLY_ALL"];
-                string text = (string)dictionary["RESULT"];
-                bool flag4 = text == "O";
-                if (flag4)
+                Dictionary<string, object> answer = FileExistMessageBox.Show(message, "동일한 이름의 파일이 있습니다\n덮어쓰시겠습니까?", FileMessageBoxActionType.DOWNLOAD);
+                this.applyAllCompleteDownloadType = (bool)answer["APPLY_ALL"];
+                string choice = (string)answer["RESULT"];
+                if (choice == "O")
                 {
                     downloader.fileWriteSate = FileWriteSate.OVERWRITE;
                     this.fileCompleteDownloadType = FileWriteSate.OVERWRITE;
                 }
                 else
                 {
-                    bool flag5 = text == "N";
-                    if (flag5)
+                    if (choice == "N")
                     {
                         downloader.fileWriteSate = FileWriteSate.CREATENEW;
                         this.fileCompleteDownloadType = FileWriteSate.CREATENEW;
@@ -690,35 +675,30 @@ namespace QuareLin
             {
                 // For a partial file, "O" resumes by appending, "N" starts over by overwriting,
                 // and any other result skips the file.
-                bool flag6 = fileInfo2.Exists && fileInfo2.Length > 0L;
-                if (flag6)
+                if (partialFile.Exists && partialFile.Length > 0L)
                 {
                     if (this.applyAllResumeDownloadType)
                     {
                         downloader.fileWriteSate = this.fileResumeDownloadType;
-                        bool flag7 = this.fileResumeDownloadType != FileWriteSate.SKIP;
-                        if (flag7)
+                        if (this.fileResumeDownloadType != FileWriteSate.SKIP)
                         {
                             return true;
                         }
                         downloader.state = TransferState.Done;
                         return false;
                     }
-                    string message3 = "파일명 : " + downloader.fileName;
-                    string message4 = "전송 중 실패한 파일입니다.\n이어받으시겠습니까?";
-                    Dictionary<string, object> dictionary2 = FileExistMessageBox.Show(message3, message4, FileMessageBoxActionType.DOWNLOAD_CONTINUE);
-                    this.applyAllResumeDownloadType = (bool)dictionary2["APPLY_ALL"];
-                    string text2 = (string)dictionary2["RESULT"];
-                    bool flag8 = text2 == "O";
-                    if (flag8)
+                    string message = "파일명 : " + downloader.fileName;
+                    Dictionary<string, object> answer = FileExistMessageBox.Show(message, "전송 중 실패한 파일입니다.\n이어받으시겠습니까?", FileMessageBoxActionType.DOWNLOAD_CONTINUE);
+                    this.applyAllResumeDownloadType = (bool)answer["APPLY_ALL"];
+                    string choice = (string)answer["RESULT"];
+                    if (choice == "O")
                     {
                         this.fileResumeDownloadType = FileWriteSate.APPEND;
                         downloader.fileWriteSate = FileWriteSate.APPEND;
                     }
                     else
                     {
-                        bool flag9 = text2 == "N";
-                        if (flag9)
+                        if (choice == "N")
                         {
                             this.fileResumeDownloadType = FileWriteSate.OVERWRITE;
                             downloader.fileWriteSate = FileWriteSate.OVERWRITE;
@@ -751,27 +731,23 @@ namespace QuareLin
             downloadServerInfoRequest.callType = "C";
             downloadServerInfoRequest.request(delegate (DownloadServerInfoResponse response)
             {
-                bool success = response.isSuccess();
-                if (success)
+                if (response.isSuccess())
                 {
-                    bool flag2 = successHandler != null;
-                    if (flag2)
+                    if (successHandler != null)
                     {
                         successHandler(response.fileServer, response.nonce, response.file);
                     }
                 }
                 else
                 {
-                    bool flag3 = failedHandler != null;
-                    if (flag3)
+                    if (failedHandler != null)
                     {
                         failedHandler(response.code, response.message);
                     }
                 }
             }, delegate (string failedMsg)
             {
-                bool flag = failedHandler != null;
-                if (flag)
+                if (failedHandler != null)
                 {
                     failedHandler(null, failedMsg);
                 }
@@ -789,8 +765,7 @@ namespace QuareLin
             downloader.state = TransferState.Done;
             this.ProcessNextItem(this, EventArgs.Empty);
             string savePath = downloader.savePath;
-            bool flag = !Directory.Exists(savePath);
-            if (flag)
+            if (!Directory.Exists(savePath))
             {
                 Directory.CreateDirectory(savePath);
             }
@@ -814,27 +789,23 @@ namespace QuareLin
             {
                 downloader = this.findNextDownloader();
             }
-            bool flag = downloader != null;
-            if (flag)
+            if (downloader != null)
             {
                 this._currentDownloadFile = downloader;
-                bool isFolder = downloader.isFolder;
-                if (isFolder)
+                if (downloader.isFolder)
                 {
                     this.requestCreateFolder(downloader);
                 }
                 else
                 {
-                    bool flag2 = !this.checkDownloadFileStatus(downloader);
-                    if (flag2)
+                    if (!this.checkDownloadFileStatus(downloader))
                     {
                         downloader.state = TransferState.Done;
                         this.ProcessNextItem(this, EventArgs.Empty);
                     }
                     else
                     {
-                        bool flag3 = !this.checkLocalDiskSpace(downloader);
-                        if (flag3)
+                        if (!this.checkLocalDiskSpace(downloader))
                         {
                             BELBELIOMessageBox.Show("저장 공간이 부족합니다.");
                             downloader = null;
@@ -883,20 +854,17 @@ namespace QuareLin
             }
             SharedObject.instance.nowDownloading = false;
             this._currentDownloadFile = null;
-            bool flag = this.reloadHandler != null;
-            if (flag)
+            if (this.reloadHandler != null)
             {
                 this.reloadHandler(true);
             }
-            bool isShutdownWhenComplete = this.isShutdownWhenComplete;
-            if (isShutdownWhenComplete)
+            if (this.isShutdownWhenComplete)
             {
                 Utils.Shutdown();
             }
             else
             {
-                bool isCloseWindowWhenComplete = this.isCloseWindowWhenComplete;
-                if (isCloseWindowWhenComplete)
+                if (this.isCloseWindowWhenComplete)
                 {
                     this.OnRequestClose(this.view, new EventArgs());
                 }
@@ -905,8 +873,7 @@ namespace QuareLin
 
         private void ResumablityChanged(object sender, BELBELIODownloadStatusChangedEventArgs e)
         {
-            bool resumeSupported = e.ResumeSupported;
-            if (resumeSupported)
+            if (e.ResumeSupported)
             {
                 Logging.logMessage("Resume supported", 2);
             }
@@ -919,25 +886,23 @@ namespace QuareLin
         /// </summary>
         private void ProgressChanged(object sender, BELBELIODownloadProgressChangedEventArgs e)
         {
-            double num = this._completedDownloadSize + e.BytesReceived;
-            double num2 = num / this.totalDownloadSize * 100.0;
-            this.totalProgress = num2;
-            bool flag = e.CurrentSpeed == 0f;
-            if (flag)
+            double received = this._completedDownloadSize + e.BytesReceived;
+            double percent = received / this.totalDownloadSize * 100.0;
+            this.totalProgress = percent;
+            if (e.CurrentSpeed == 0f)
             {
                 this.remainingTime = "";
             }
             else
             {
-                double num3 = this.totalDownloadSize - num;
-                this.remainingTime = TransferUtils.getDisplayTime(num3 / e.CurrentSpeed);
+                this.remainingTime = TransferUtils.getDisplayTime((this.totalDownloadSize - received) / e.CurrentSpeed);
             }
             // These must be assigned before unitProgress, whose setter raises the notifications
             // that read them.
             this._currentDownloadElapsedSeconds = e.ElapsedSeconds;
             this._currentSpeed = e.CurrentSpeed;
-            this.unitProgress = (double)((int)e.ProgressPercentage);
-            this.downloadTotalProgress = string.Format("{0}/{1}({2}%)", TransferUtils.getDisplaySize(num), TransferUtils.getDisplaySize(this.totalDownloadSize), num2.ToString("0"));
+            this.unitProgress = (int)e.ProgressPercentage;
+            this.downloadTotalProgress = string.Format("{0}/{1}({2}%)", TransferUtils.getDisplaySize(received), TransferUtils.getDisplaySize(this.totalDownloadSize), percent.ToString("0"));
             this.downloadProgress = string.Format("{0}/{1}({2}%)", TransferUtils.getDisplaySize(e.BytesReceived), TransferUtils.getDisplaySize(this.unitDownloadSize), (e.BytesReceived / this.unitDownloadSize * 100.0).ToString("0"));
         }
 
@@ -948,13 +913,11 @@ namespace QuareLin
         /// </summary>
         private void Completed(object sender, EventArgs e)
         {
-            object lockObject = this._lockObject;
-            lock (lockObject)
+            lock (this._lockObject)
             {
                 this._activeDownloadCount--;
             }
-            bool flag = e.Equals(EventArgs.Empty);
-            if (flag)
+            if (e.Equals(EventArgs.Empty))
             {
                 Logging.logMessage("Download completed!", 2);
                 this._completedDownloadSize += this._currentDownloadFile.size;
@@ -963,8 +926,7 @@ namespace QuareLin
             {
                 Logging.logMessage("Download has been canceled.", 2);
                 ErrorEventArgs errorEventArgs = e as ErrorEventArgs;
-                bool flag2 = errorEventArgs.Code != -99;
-                if (flag2)
+                if (errorEventArgs.Code != -99)
                 {
                     Application.Current.Dispatcher.InvokeIfRequired(delegate
                     {
@@ -998,37 +960,31 @@ namespace QuareLin
         [Obsolete]
         public void OnWindowClosing(object sender, CancelEventArgs closeEvent)
         {
-            bool flag = this.downloadStatus == TRANSFER_STATUS.PROGRESSING;
-            if (flag)
+            if (this.downloadStatus == TRANSFER_STATUS.PROGRESSING)
             {
                 this.taskStatus = TRANSFER_STATUS.PAUSED;
-                bool flag2 = this.downloadThread != null && (this.downloadThread.ThreadState & ThreadState.Suspended) != ThreadState.Suspended;
-                if (flag2)
+                if (this.downloadThread != null && (this.downloadThread.ThreadState & ThreadState.Suspended) != ThreadState.Suspended)
                 {
                     this.downloadThread.Suspend();
                 }
                 
                 MessageBoxResult messageBoxResult = BELBELIOMessageBox.Show("Alert", "전송을 취소하시겠습니까?", MessageBoxButton.OKCancel, MessageBoxImage.Exclamation);
-                bool flag3 = messageBoxResult == MessageBoxResult.OK;
-                if (flag3)
+                if (messageBoxResult == MessageBoxResult.OK)
                 {
                     // Taken before removeAllItems clears it, and read once since the download
                     // thread may clear it too.
                     Downloader currentDownloadFile = this._currentDownloadFile;
                     this.removeAllItems();
                     Logging.logMessage("Close Child Window", 2);
-                    bool flag4 = currentDownloadFile != null;
-                    if (flag4)
+                    if (currentDownloadFile != null)
                     {
                         currentDownloadFile.StopDownload();
                     }
-                    bool flag5 = this.downloadThread != null;
-                    if (flag5)
+                    if (this.downloadThread != null)
                     {
                         try
                         {
-                            bool flag6 = (this.downloadThread.ThreadState & ThreadState.Suspended) == ThreadState.Suspended;
-                            if (flag6)
+                            if ((this.downloadThread.ThreadState & ThreadState.Suspended) == ThreadState.Suspended)
                             {
                                 // On .NET Framework, aborting a suspended thread throws
                                 // ThreadStateException, so the thread is resumed first.
@@ -1041,8 +997,7 @@ namespace QuareLin
                             Logging.logMessage(ex.Message, 2);
                         }
                     }
-                    bool flag7 = this.reloadHandler != null;
-                    if (flag7)
+                    if (this.reloadHandler != null)
                     {
                         this.reloadHandler(true);
                     }
@@ -1051,8 +1006,7 @@ namespace QuareLin
                 else
                 {
                     this.taskStatus = TRANSFER_STATUS.PROGRESSING;
-                    bool flag8 = this.downloadThread != null && (this.downloadThread.ThreadState & ThreadState.Suspended) == ThreadState.Suspended;
-                    if (flag8)
+                    if (this.downloadThread != null && (this.downloadThread.ThreadState & ThreadState.Suspended) == ThreadState.Suspended)
                     {
                         this.downloadThread.Resume();
                     }
@@ -1061,8 +1015,7 @@ namespace QuareLin
             }
             else
             {
-                bool flag9 = this.reloadHandler != null;
-                if (flag9)
+                if (this.reloadHandler != null)
                 {
                     this.reloadHandler(true);
                 }
@@ -1080,19 +1033,16 @@ namespace QuareLin
         {
             foreach (Downloader downloader in items.Reverse<Downloader>())
             {
-                bool isFolder = downloader.isFolder;
-                if (isFolder)
+                if (downloader.isFolder)
                 {
-                    bool flag = this.traceTreeItem(downloader.Children).Count == 0;
-                    if (flag)
+                    if (this.traceTreeItem(downloader.Children).Count == 0)
                     {
                         items.Remove(downloader);
                     }
                 }
                 else
                 {
-                    bool flag2 = downloader.state == TransferState.Done;
-                    if (flag2)
+                    if (downloader.state == TransferState.Done)
                     {
                         items.Remove(downloader);
                     }
@@ -1116,11 +1066,9 @@ namespace QuareLin
         /// </summary>
         public void DoClearJobs(object obj)
         {
-            object lockObject = this._lockObject;
-            lock (lockObject)
+            lock (this._lockObject)
             {
-                bool flag = this.downloadTreeViewItems.Count > 0;
-                if (flag)
+                if (this.downloadTreeViewItems.Count > 0)
                 {
                     List<Downloader> list = new List<Downloader>(this.downloadTreeViewItems);
                     list = this.traceTreeItem(list);
