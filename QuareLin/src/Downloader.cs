@@ -196,23 +196,23 @@ namespace QuareLin
 
     public void add(RemoteItem file)
     {
-      Downloader ff = new Downloader(file);
-      add(ff);
+      Downloader child = new Downloader(file);
+      add(child);
     }
 
     public void getLeafNodes(List<Downloader> nodes)
     {
       if (isFolder)
       {
-        foreach (Downloader ff in Children)
+        foreach (Downloader child in Children)
         {
-          if (ff.isFolder)
+          if (child.isFolder)
           {
-            ff.getLeafNodes(nodes);
+            child.getLeafNodes(nodes);
           }
           else
           {
-            nodes.Add(ff);
+            nodes.Add(child);
           }
         }
       }
@@ -456,7 +456,7 @@ namespace QuareLin
         {
           var total = httpWebResponse.ContentLength;
 
-          bool statusCode = true;
+          bool canResume = true;
           if ((int)httpWebResponse.StatusCode > 400)
           {
             state = TransferState.Error;
@@ -464,7 +464,7 @@ namespace QuareLin
             return;
           }
 
-          OnResumabilityChanged(new BELBELIODownloadStatusChangedEventArgs(statusCode));
+          OnResumabilityChanged(new BELBELIODownloadStatusChangedEventArgs(canResume));
 
           state = TransferState.Progress;
 
