@@ -308,8 +308,8 @@ namespace QuareLin
         {
             RemoteItem parentFolder = uploader.remoteParentFolder;
             string name = uploader.realFileName;
-            ObservableCollection<BELBELIOItem> itemsSync = new RemoteItemProvider(false).GetItemsSync(parentFolder, DisplayType.List, 1);
-            RemoteItem existing = itemsSync?.OfType<RemoteItem>().FirstOrDefault(item => item.isDirectory() && item.Name == name);
+            ObservableCollection<BELBELIOItem> existingItems = new RemoteItemProvider(false).GetItemsSync(parentFolder, DisplayType.List, 1);
+            RemoteItem existing = existingItems?.OfType<RemoteItem>().FirstOrDefault(item => item.isDirectory() && item.Name == name);
             if (existing != null)
             {
                 folderCreated(uploader, existing);
@@ -403,10 +403,10 @@ namespace QuareLin
             {
                 if (!applyAllResumeUploadType)
                 {
-                    Dictionary<string, object> dictionary = FileExistMessageBox.Show(message, "전송 중 실패한 파일입니다.\n이어올리시겠습니까?", FileMessageBoxActionType.UPLOAD_CONTINUE);
-                    applyAllResumeUploadType = (bool)dictionary["APPLY_ALL"];
-                    string text = (string)dictionary["RESULT"];
-                    fileResumeUploadType = text == "O" ? FileWriteSate.APPEND : (text == "N" ? FileWriteSate.OVERWRITE : FileWriteSate.SKIP);
+                    Dictionary<string, object> answer = FileExistMessageBox.Show(message, "전송 중 실패한 파일입니다.\n이어올리시겠습니까?", FileMessageBoxActionType.UPLOAD_CONTINUE);
+                    applyAllResumeUploadType = (bool)answer["APPLY_ALL"];
+                    string choice = (string)answer["RESULT"];
+                    fileResumeUploadType = choice == "O" ? FileWriteSate.APPEND : (choice == "N" ? FileWriteSate.OVERWRITE : FileWriteSate.SKIP);
                 }
                 uploader.fileWriteSate = fileResumeUploadType;
             }
@@ -414,10 +414,10 @@ namespace QuareLin
             {
                 if (!applyAllCompleteUploadType)
                 {
-                    Dictionary<string, object> dictionary = FileExistMessageBox.Show(message, "동일한 이름의 파일이 있습니다\n덮어쓰시겠습니까?", FileMessageBoxActionType.UPLOAD);
-                    applyAllCompleteUploadType = (bool)dictionary["APPLY_ALL"];
-                    string text = (string)dictionary["RESULT"];
-                    fileCompleteUploadType = text == "O" ? FileWriteSate.OVERWRITE : (text == "N" ? FileWriteSate.CREATENEW : FileWriteSate.SKIP);
+                    Dictionary<string, object> answer = FileExistMessageBox.Show(message, "동일한 이름의 파일이 있습니다\n덮어쓰시겠습니까?", FileMessageBoxActionType.UPLOAD);
+                    applyAllCompleteUploadType = (bool)answer["APPLY_ALL"];
+                    string choice = (string)answer["RESULT"];
+                    fileCompleteUploadType = choice == "O" ? FileWriteSate.OVERWRITE : (choice == "N" ? FileWriteSate.CREATENEW : FileWriteSate.SKIP);
                 }
                 uploader.fileWriteSate = fileCompleteUploadType;
             }
@@ -521,7 +521,7 @@ namespace QuareLin
             // Assigned before unitProgress, whose setter raises the notifications that read them.
             _currentUploadElapsedSeconds = e.ElapsedSeconds;
             _currentSpeed = e.CurrentSpeed;
-            unitProgress = (double)((int)e.ProgressPercentage);
+            unitProgress = (int)e.ProgressPercentage;
             uploadTotalProgress = string.Format("{0}/{1}({2}%)", TransferUtils.getDisplaySize(sent), TransferUtils.getDisplaySize(totalUploadSize), percent.ToString("0"));
             uploadProgress = string.Format("{0}/{1}({2}%)", TransferUtils.getDisplaySize(e.BytesSended), TransferUtils.getDisplaySize(unitUploadSize), e.ProgressPercentage.ToString("0"));
         }
