@@ -158,7 +158,7 @@ namespace BELBELIO.Common
                 return true;
             }
 
-            RemoteItem.RemoteFolderType folderRootType;
+            RemoteItem.RemoteFolderType folderType;
             // Guests are checked against the folder's own permission value instead of a server
             // lookup.
             if (sessionInfo.isGuest())
@@ -192,12 +192,12 @@ namespace BELBELIO.Common
             }
 
             sourceFolder.GetRootFolderType();
-            folderRootType = sourceFolder.getFolderType();
+            folderType = sourceFolder.getFolderType();
 
             // Root containers have no permission of their own, so they are refused.
-            if (folderRootType == RemoteItem.RemoteFolderType.guestRoot ||
-                folderRootType == RemoteItem.RemoteFolderType.shareRoot ||
-                folderRootType == RemoteItem.RemoteFolderType.shareMemberRoot)
+            if (folderType == RemoteItem.RemoteFolderType.guestRoot ||
+                folderType == RemoteItem.RemoteFolderType.shareRoot ||
+                folderType == RemoteItem.RemoteFolderType.shareMemberRoot)
             {
                 // 에러
                 return false;
