@@ -55,7 +55,7 @@ namespace QuareLin
             // On a reused window the latest caller's handler replaces the earlier one, and its
             // files are added to the queue.
             vm.reloadHandler = action;
-            vm.view = (BaseWindow)DownloadView.view;
+            vm.view = DownloadView.view;
             // The close handler is attached only when the window is created, so reuse doesn't
             // attach it again.
             if (isNew)
