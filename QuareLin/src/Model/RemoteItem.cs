@@ -185,7 +185,7 @@ namespace QuareLin.Model
         protected void loadSHFileInfo(String path)
         {
             ShellAPI.SHGFI flags = imageInfoFlag();
-            flags |= ShellAPI.SHGFI.TYPENAME | ShellAPI.SHGFI.SYSICONINDEX;
+            flags |= ShellAPI.SHGFI.SHGFI_TYPENAME | ShellAPI.SHGFI.SHGFI_SYSICONINDEX;
 
             // The attribute tells the shell whether to answer for a folder or for a plain file.
             uint fileAttributes = isDirectory() ? FILE_ATTRIBUTE_DIRECTORY : FILE_ATTRIBUTE_NORMAL;
@@ -199,11 +199,11 @@ namespace QuareLin.Model
 
             if (displayType == DisplayType.LargeIcon)
             {
-                flag |= ShellAPI.SHGFI.LARGEICON;
+                flag |= ShellAPI.SHGFI.SHGFI_LARGEICON;
             }
             else
             {
-                flag |= ShellAPI.SHGFI.SMALLICON;
+                flag |= ShellAPI.SHGFI.SHGFI_SMALLICON;
             }
 
             return flag;
@@ -349,10 +349,10 @@ namespace QuareLin.Model
 
                     // Large display uses the extra-large shell image list; everything else uses
                     // the small one.
-                    ShellAPI.SHIL imageListType = ShellAPI.SHIL.EXTRALARGE;
+                    ShellAPI.SHIL imageListType = ShellAPI.SHIL.SHIL_EXTRALARGE;
                     if (displayType != DisplayType.LargeIcon)
                     {
-                        imageListType = ShellAPI.SHIL.SMALL;
+                        imageListType = ShellAPI.SHIL.SHIL_SMALL;
                     }
 
                     ShellAPI.IImageList shellImageList = null;
