@@ -16,7 +16,7 @@ namespace QuareLin
     /// </summary>
     public class FileDataManager
     {
-        private static FileDataManager _instacne;
+        private static FileDataManager _instance;
         /// <summary>
         /// Created lazily on first access; one instance is shared by the whole process.
         /// </summary>
@@ -24,12 +24,12 @@ namespace QuareLin
         {
             get 
             {
-                if (_instacne == null)
+                if (_instance == null)
                 {
-                    _instacne = new FileDataManager();
+                    _instance = new FileDataManager();
                 }
 
-                return _instacne;
+                return _instance;
             }
         }
 
@@ -65,27 +65,27 @@ namespace QuareLin
                 };
             }).ToArray();
 
-            VirtualFileDataObject obj = new VirtualFileDataObject(null, delegate (VirtualFileDataObject requestObj) 
+            VirtualFileDataObject dataObject = new VirtualFileDataObject(null, delegate (VirtualFileDataObject requestObj) 
             {
 
             });
 
-            obj.SetData(fileDescriptors);
-            obj.IsAsynchronous = false;
+            dataObject.SetData(fileDescriptors);
+            dataObject.IsAsynchronous = false;
 
-            return obj;
+            return dataObject;
         }
 
         public void SetVirtualDragData(DependencyObject dragObject, List<RemoteItem> items, DragDropEffects allowedEffects, BrowseLocation location) 
         {
-            byte fileOperation = (byte)0;
+            byte fileOperation = 0;
             if (System.Windows.DragDropEffects.Copy == allowedEffects)
             {
-                fileOperation = (byte)5;
+                fileOperation = 5;
             }
             else if (System.Windows.DragDropEffects.Move == allowedEffects)
             {
-                fileOperation = (byte)2;
+                fileOperation = 2;
             }
 
             string[] filePaths = items.Select(item =>
@@ -93,7 +93,7 @@ namespace QuareLin
                 return item.temporaryFileName;
             }).ToArray();
 
-            DataObject obj = new DataObject();
+            DataObject dataObject = new DataObject();
             // The first byte carries the operation picked from allowedEffects, or 0 when that
             // value is neither exactly Copy nor exactly Move. The second byte carries the browse
             // location.
@@ -102,9 +102,9 @@ namespace QuareLin
             dropEffectStream.Write(dropEffect, 0, dropEffect.Length);
             // The FileDrop list and the drop effect go on the clipboard first; the drag itself
             // uses the virtual object built below.
-            obj.SetData(DataFormats.FileDrop, filePaths);
-            obj.SetData("Preferred DropEffect", dropEffectStream);
-            Clipboard.SetDataObject(obj);
+            dataObject.SetData(DataFormats.FileDrop, filePaths);
+            dataObject.SetData("Preferred DropEffect", dropEffectStream);
+            Clipboard.SetDataObject(dataObject);
 
             VirtualFileDataObject virtualFileData = GenerateVirtualFileDataObject(items);
             VirtualFileDataObject.DoDragDrop(dragObject, virtualFileData, allowedEffects);
@@ -118,14 +118,14 @@ namespace QuareLin
             virtualFileData.PreferredDropEffect = allowedEffects;
             Clipboard.SetDataObject(virtualFileData);
 
-            byte fileOperation = (byte)0;
+            byte fileOperation = 0;
             if (System.Windows.DragDropEffects.Copy == allowedEffects)
             {
-                fileOperation = (byte)5;
+                fileOperation = 5;
             }
             else if (System.Windows.DragDropEffects.Move == allowedEffects)
             {
-                fileOperation = (byte)2;
+                fileOperation = 2;
             }
 
             string[] filePaths = items.Select(item =>
@@ -133,12 +133,12 @@ namespace QuareLin
                 return item.temporaryFileName;
             }).ToArray();
 
-            DataObject obj = new DataObject();
-            byte[] dropEffect = new byte[] { fileOperation, (byte)0x00, 0x00, 0x00 };
+            DataObject dataObject = new DataObject();
+            byte[] dropEffect = new byte[] { fileOperation, 0x00, 0x00, 0x00 };
             MemoryStream dropEffectStream = new MemoryStream();
             dropEffectStream.Write(dropEffect, 0, dropEffect.Length);
-            obj.SetData(DataFormats.FileDrop, filePaths);
-            obj.SetData("Preferred DropEffect", dropEffectStream);
+            dataObject.SetData(DataFormats.FileDrop, filePaths);
+            dataObject.SetData("Preferred DropEffect", dropEffectStream);
         }
 
         /// <summary>
