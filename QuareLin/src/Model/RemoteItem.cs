@@ -217,7 +217,7 @@ namespace QuareLin.Model
         {
             ImageSource image;
 
-            Dictionary<string, ImageSource> _iconCache =
+            Dictionary<string, ImageSource> iconCache =
                 (displayType == DisplayType.LargeIcon) ? _largeIconCache : _smallIconCache;
 
             string key = "Directory_" + EnumUtils.toStringValue(folderType);
@@ -225,7 +225,7 @@ namespace QuareLin.Model
 
             // On a hit the type name must already be cached under the same key, because both
             // caches are filled together.
-            if (_iconCache.TryGetValue(key, out image))
+            if (iconCache.TryGetValue(key, out image))
             {
                 shInfo.szTypeName = _typeNameCache[key];
                 icon = image;
@@ -295,7 +295,7 @@ namespace QuareLin.Model
                         // "_selected" keys.
                         String normalKey = key + "_normal";
                         String selectKey = key + "_selected";
-                        if (_iconCache.TryGetValue(normalKey, out image))
+                        if (iconCache.TryGetValue(normalKey, out image))
                         {
                             shInfo.szTypeName = _typeNameCache[normalKey];
                             icon = image;
@@ -314,16 +314,16 @@ namespace QuareLin.Model
                             {
                                 _typeNameCache.Add(normalKey, shInfo.szTypeName);
                             }
-                            _iconCache[normalKey] = icon;
+                            iconCache[normalKey] = icon;
                         }
-                        if (_iconCache.TryGetValue(selectKey, out image))
+                        if (iconCache.TryGetValue(selectKey, out image))
                         {
                             selectedIcon = image;
                         }
                         else
                         {
                             selectedIcon = new BitmapImage(new Uri("/Resources/열린폴더.ico", UriKind.RelativeOrAbsolute));
-                            _iconCache[selectKey] = selectedIcon;
+                            iconCache[selectKey] = selectedIcon;
                         }
                         return;
                     }
@@ -370,7 +370,7 @@ namespace QuareLin.Model
                         {
                             using (System.Drawing.Bitmap bitmap = icon.ToBitmap())
                                 this.icon = loadBitmap(bitmap);
-                            _iconCache[key] = this.icon;
+                            iconCache[key] = this.icon;
                         }
                         DestroyIcon(hIcon);
                         hIcon = IntPtr.Zero;
@@ -385,14 +385,14 @@ namespace QuareLin.Model
         /// </summary>
         public static BitmapSource loadBitmap(System.Drawing.Bitmap source)
         {
-            IntPtr ip = source.GetHbitmap();
+            IntPtr hBitmap = source.GetHbitmap();
             try
             {
-                return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(ip, IntPtr.Zero, System.Windows.Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, System.Windows.Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
             }
             finally
             {
-                RemoteItem.DeleteObject(ip);
+                RemoteItem.DeleteObject(hBitmap);
             }
         }
 
@@ -781,9 +781,9 @@ namespace QuareLin.Model
             Dictionary<string, List<BELBELIOItem>> dict = getDirectoryDict();
             if (dict.ContainsKey(path))
             {
-                foreach (BELBELIOItem andItem in item.Items)
+                foreach (BELBELIOItem subItem in item.Items)
                 {
-                    removeDirectoryDict(andItem as RemoteItem);
+                    removeDirectoryDict(subItem as RemoteItem);
                 }
 
                 dict[path].Remove(item);
@@ -821,9 +821,8 @@ namespace QuareLin.Model
         {
             get
             {
-                string name = this.Name;
                 // Appends ".dormeno" to the display name, so "a.txt" becomes "a.txt.dormeno".
-                return String.Format("{0}{1}", name, ".dormeno");
+                return String.Format("{0}{1}", this.Name, ".dormeno");
             }
         }
     }
@@ -937,8 +936,7 @@ namespace QuareLin.Model
             {
                 if (child.isFolder)
                 {
-                    BELBELIOFolder folder = (BELBELIOFolder)child;
-                    totalSize += folder.TotalSize();
+                    totalSize += child.TotalSize();
                 }
                 else
                 {
