@@ -56,7 +56,7 @@ namespace QuareLin.Model
         [DllImport("user32.dll", CharSet = System.Runtime.InteropServices.CharSet.Auto)]
         static extern bool DestroyIcon(IntPtr handle);
         [DllImport("comctl32.dll", SetLastError = true)]
-        internal static extern IntPtr ImageList_GetIcon(IntPtr html, int i, int flags);
+        internal static extern IntPtr ImageList_GetIcon(IntPtr himl, int i, int flags);
 
         /// <summary>
         /// Child-relative PIDL, needed once for this item only and not inherited from the parent.
@@ -149,38 +149,38 @@ namespace QuareLin.Model
         {
             if (icon == null)
             {
-                Dictionary<string, ImageSource> iconList = displayType == DisplayType.LargeIcon ? _largeIconCache : _smallIconCache;
+                Dictionary<string, ImageSource> iconCache = displayType == DisplayType.LargeIcon ? _largeIconCache : _smallIconCache;
 
                 ImageSource savedIcon;
-                if (iconList.TryGetValue($"{shInfo.iIcon}", out savedIcon))
+                if (iconCache.TryGetValue($"{shInfo.iIcon}", out savedIcon))
                 {
                     icon = savedIcon;
                     return icon;
                 }
-                SHIL flags = SHIL.SHIL_LARGE;
+                SHIL imageListType = SHIL.SHIL_LARGE;
                 if (displayType != DisplayType.LargeIcon)
                 {
-                    flags = SHIL.SHIL_SMALL;
+                    imageListType = SHIL.SHIL_SMALL;
                 }
 
-                IImageList iImageList = null;
-                SHGetImageList(flags, ref IID_IImageList, ref iImageList);
+                IImageList imageList = null;
+                SHGetImageList(imageListType, ref IID_IImageList, ref imageList);
 
-                IntPtr intIcon = IntPtr.Zero;
+                IntPtr hIcon = IntPtr.Zero;
 
                 // Flag 1 requests a transparent icon. The HICON belongs to this code and is
                 // destroyed below once it has been copied to a WPF bitmap.
-                iImageList.GetIcon(shInfo.iIcon, 1, ref intIcon);
-                using (System.Drawing.Icon ic = System.Drawing.Icon.FromHandle(intIcon))
+                imageList.GetIcon(shInfo.iIcon, 1, ref hIcon);
+                using (System.Drawing.Icon ic = System.Drawing.Icon.FromHandle(hIcon))
                 {
                     if (ic != null)
                     {
                         using (System.Drawing.Bitmap bitmap = ic.ToBitmap())
                             icon = loadBitmap(bitmap);
-                        iconList.Add($"{shInfo.iIcon}", icon);
+                        iconCache.Add($"{shInfo.iIcon}", icon);
                     }
-                    DestroyIcon(intIcon);
-                    intIcon = IntPtr.Zero;
+                    DestroyIcon(hIcon);
+                    hIcon = IntPtr.Zero;
                 }
             }
             return icon;
@@ -197,14 +197,14 @@ namespace QuareLin.Model
         /// </summary>
         public static BitmapSource loadBitmap(System.Drawing.Bitmap source)
         {
-            IntPtr ip = source.GetHbitmap();
+            IntPtr hBitmap = source.GetHbitmap();
             try
             {
-                return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(ip, IntPtr.Zero, System.Windows.Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, System.Windows.Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
             }
             finally
             {
-                DeleteObject(ip);
+                DeleteObject(hBitmap);
             }
         }
 
@@ -309,9 +309,9 @@ namespace QuareLin.Model
         /// </summary>
         public static string StrFormatByteSize(Int64 filesize)
         {
-            var shr = new StringBuilder(11);
-            StrFormatByteSize(filesize, shr, shr.Capacity);
-            return shr.ToString();
+            var sb = new StringBuilder(11);
+            StrFormatByteSize(filesize, sb, sb.Capacity);
+            return sb.ToString();
         }
 
         /// <summary>
@@ -325,10 +325,10 @@ namespace QuareLin.Model
             {
                 return "";
             }
-            DateTime ft = File.GetLastWriteTime(this.Path);
-            if ((long)ft.Subtract(new DateTime(1970, 1, 1)).TotalSeconds > 0)
+            DateTime lastWriteTime = File.GetLastWriteTime(this.Path);
+            if ((long)lastWriteTime.Subtract(new DateTime(1970, 1, 1)).TotalSeconds > 0)
             {
-                return $"{ft}";
+                return $"{lastWriteTime}";
             }
             else
             {
@@ -342,10 +342,10 @@ namespace QuareLin.Model
             {
                 return "";
             }
-            DateTime ft = File.GetCreationTime(this.Path);
-            if ((long)ft.Subtract(new DateTime(1970, 1, 1)).TotalSeconds > 0)
+            DateTime creationTime = File.GetCreationTime(this.Path);
+            if ((long)creationTime.Subtract(new DateTime(1970, 1, 1)).TotalSeconds > 0)
             {
-                return $"{ft}";
+                return $"{creationTime}";
             }
             else
             {
