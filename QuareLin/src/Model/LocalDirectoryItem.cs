@@ -296,8 +296,8 @@ namespace QuareLin.Model
 			            ShellAPI.SFGAO.SFGAO_NONENUMERATED | ShellAPI.SFGAO.SFGAO_HIDDEN         |
 			            ShellAPI.SFGAO.SFGAO_CANRENAME | ShellAPI.SFGAO.SFGAO_CANMOVE | ShellAPI.SFGAO.SFGAO_CANCOPY;
 		    
-			string _path = pathFromPIDL(subPIDL);
-			var fileInfo = (_path != null && _path.Length > 0) ? new System.IO.FileInfo(_path) : null;
+			string itemPath = pathFromPIDL(subPIDL);
+			var fileInfo = (itemPath != null && itemPath.Length > 0) ? new System.IO.FileInfo(itemPath) : null;
 			shellFolder.GetAttributesOf(1, new IntPtr[] { subPIDL }, ref attributes);
 			if (attributes == 0)
 			{
@@ -306,28 +306,28 @@ namespace QuareLin.Model
 			
 			// Folders that are also streams (archives), and any .zip file, count as files here,
 			// not as directories.
-			bool isDir = ((attributes & ShellAPI.SFGAO.SFGAO_FOLDER) != 0 && (attributes & ShellAPI.SFGAO.SFGAO_STREAM) != 0)
+			bool isArchive = ((attributes & ShellAPI.SFGAO.SFGAO_FOLDER) != 0 && (attributes & ShellAPI.SFGAO.SFGAO_STREAM) != 0)
 			    || ( fileInfo != null && fileInfo.Extension.ToLower() == ".zip");
-			bool isLib = (attributes & ShellAPI.SFGAO.SFGAO_FOLDER) != 0;
-			bool isCompFolder = (attributes & ShellAPI.SFGAO.SFGAO_FILESYSANCESTOR) != 0;
+			bool isFolder = (attributes & ShellAPI.SFGAO.SFGAO_FOLDER) != 0;
+			bool isFileSysAncestor = (attributes & ShellAPI.SFGAO.SFGAO_FILESYSANCESTOR) != 0;
 			
-			bool isDirAlsoZip = false;
+			bool isRecycleBin = false;
 			bool isHidden = (attributes & ShellAPI.SFGAO.SFGAO_HIDDEN) != 0;
 			
 			bool canMove = (attributes & ShellAPI.SFGAO.SFGAO_CANMOVE) != 0;
 			bool canCopy = (attributes & ShellAPI.SFGAO.SFGAO_CANCOPY) != 0;
 			bool canRename = (attributes & ShellAPI.SFGAO.SFGAO_CANRENAME) != 0;
 			
-			if (isLib && !isDir)
+			if (isFolder && !isArchive)
 			{
 			    string[] paths = { @"::{645FF040-5081-101B-9F08-00AA002F954E}" };  // Recycle bin
 			    foreach (string path in paths)
-				    if (path == _path)
-					    isDirAlsoZip = true;
+				    if (path == itemPath)
+					    isRecycleBin = true;
 		    }
 		    
 			LocalItem retItem = null;
-		    if ((isLib && !isDir) || isDirAlsoZip || isCompFolder)
+		    if ((isFolder && !isArchive) || isRecycleBin || isFileSysAncestor)
 			{
 				retItem = new LocalDirectoryItem(subPIDL, browseLocation, directoryOnly, displayType, isHidden, this) { canRename = canRename, canMove = canMove, canCopy = canCopy};
 				// Children bound to rootShell are dropped and never reach the directory index.
@@ -481,10 +481,10 @@ namespace QuareLin.Model
 					// The child ID is relative, so it is combined with this folder's PIDL to
 					// compare full paths.
 					IntPtr fullPIDL = ShellAPI.ILCombine(pIDL, childPIDL);
-					string myPath = pathFromPIDL(fullPIDL);
+					string childPath = pathFromPIDL(fullPIDL);
 					Marshal.FreeCoTaskMem(fullPIDL);
 
-					if (myPath == path)
+					if (childPath == path)
 					{
 						subFolder = addSubItemFromPIDL(childPIDL, directoryOnly, displayType);
 						Marshal.FreeCoTaskMem(childPIDL);
