@@ -224,14 +224,14 @@ namespace QuareLin.Model
         public int CompareType(BELBELIOItem item, bool isAsc = true)
         {
             int sortValue = isAsc ? 1 : -1;
-            int ret = this.TypeName.CompareTo(item.TypeName);
-            if (ret == 0)
+            int typeOrder = this.TypeName.CompareTo(item.TypeName);
+            if (typeOrder == 0)
             {
                 return sortValue * Name.CompareTo(item.Name);
             }
             else
             {
-                return ret * sortValue;
+                return typeOrder * sortValue;
             }
         }
 
@@ -247,8 +247,8 @@ namespace QuareLin.Model
         /// </summary>
         public int CompareTo(BELBELIOItem item, SortType type = SortType.NAME, bool isAsc = true)
         {
-            int isDir = isDirectory().CompareTo(item.isDirectory());
-            if (isDir == 0)
+            int directoryOrder = isDirectory().CompareTo(item.isDirectory());
+            if (directoryOrder == 0)
             {
                 switch (type)
                 {
@@ -262,7 +262,7 @@ namespace QuareLin.Model
                         return this.CompareSize(item, isAsc);
                 }
             }
-            return -1 * isDir;
+            return -1 * directoryOrder;
         }
 
         #endregion
