@@ -45,7 +45,7 @@ namespace QuareLin
                 {
 
                     var item = subItems[i];
-                    ObservableCollection<QuareLin.Model.BELBELIOItem> rItems = null;
+                    ObservableCollection<QuareLin.Model.BELBELIOItem> childItems = null;
                     Task t = null;
 
                     t = Task.Factory.StartNew(() =>
@@ -54,7 +54,7 @@ namespace QuareLin
                         {
                             GetItems(item, displayType, (result, parentNo) =>
                             {
-                                rItems = result;
+                                childItems = result;
                             }, depth - 1);
                         }
                         
@@ -63,11 +63,11 @@ namespace QuareLin
                     // thread.
                     t.ContinueWith((tsk) =>
                     {
-                        // Files have no children to load, so rItems stays null for them.
-                        if (rItems == null) return;
-                        foreach (var rItem in rItems)
+                        // Files have no children to load, so childItems stays null for them.
+                        if (childItems == null) return;
+                        foreach (var childItem in childItems)
                         {
-                            ((Model.LocalDirectoryItem)item).Items.Add(rItem);
+                            ((Model.LocalDirectoryItem)item).Items.Add(childItem);
                         }
 
                     }, syncContextScheduler);
@@ -159,9 +159,9 @@ namespace QuareLin
 
                     if (item is Model.LocalDirectoryItem)
                     {
-                        foreach (var rItem in GetItemsSync(item, displayType, depth - 1))
+                        foreach (var childItem in GetItemsSync(item, displayType, depth - 1))
                         {
-                            ((Model.LocalDirectoryItem)item).Items.Add(rItem);
+                            ((Model.LocalDirectoryItem)item).Items.Add(childItem);
                         }
                     }
                 }

@@ -91,7 +91,7 @@ namespace QuareLin
                 ObservableCollection<BELBELIOItem> items = new ObservableCollection<BELBELIOItem>();
                 if (response.isSuccess())
                 {
-                    List<RemoteItem> folderList = response.folderItems.Select(i => new RemoteItem(parent as RemoteItem, i, directoryOnly, displayType, false)).ToList();
+                    List<RemoteItem> folderList = response.folderItems.Select(folder => new RemoteItem(parent as RemoteItem, folder, directoryOnly, displayType, false)).ToList();
                     List<RemoteItem> filterTypeFolders = filterType(folderList);
                     List<RemoteItem> children = filterDirectoryOnly(filterTypeFolders);
 
