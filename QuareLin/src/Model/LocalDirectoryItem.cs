@@ -178,12 +178,12 @@ namespace QuareLin.Model
 
 		public void SortItems(ObservableCollection<BELBELIOItem> items)
 		{
-			bool isList = directoryOnly;
+			bool isDirectoryOnly = directoryOnly;
 			// Directory-only items follow the shared sortType and isSortAsc. All others always
 			// sort by name, ascending.
 			items.Sort((a, b) =>
 			{
-				return isList ? a.CompareTo(b, LocalItem.sortType, LocalItem.isSortAsc) : a.CompareTo(b, SortType.NAME, true);
+				return isDirectoryOnly ? a.CompareTo(b, LocalItem.sortType, LocalItem.isSortAsc) : a.CompareTo(b, SortType.NAME, true);
 			});
 		}
 
