@@ -280,27 +280,27 @@ namespace QuareLin
                 }        
             }
 
-            Point prevClickPos = e.GetPosition(listView);
+            Point clickPos = e.GetPosition(listView);
 
-            Logging.logMessage("x : " + prevClickPos.X.ToString() + "  y : " + prevClickPos.Y.ToString(), 2);
+            Logging.logMessage("x : " + clickPos.X.ToString() + "  y : " + clickPos.Y.ToString(), 2);
             Logging.logMessage("x : " + scrollContent.ActualWidth.ToString() + "  y : " + scrollContent.ActualHeight.ToString(), 2);
             
 
             // Presses outside the content area, such as on the scrollbars, are left to the
             // ListView.
-            if (prevClickPos.X < 0 || prevClickPos.X >= scrollContent.ActualWidth ||
-                prevClickPos.Y < 0 || prevClickPos.Y - 20 >= scrollContent.ActualHeight)    // 20 = list view header height
+            if (clickPos.X < 0 || clickPos.X >= scrollContent.ActualWidth ||
+                clickPos.Y < 0 || clickPos.Y - 20 >= scrollContent.ActualHeight)    // 20 = list view header height
             {
                 return;
                 
             }
 
             // A 1x1 hit test at the press point finds the item under the cursor, if any.
-            Rect rect = new Rect(prevClickPos.X, prevClickPos.Y, 1, 1);
-            bool hitGoParent = false;
-            var items = listView.GetItemAt<QuareLin.Model.BELBELIOItem>(rect, ref hitGoParent);
+            Rect rect = new Rect(clickPos.X, clickPos.Y, 1, 1);
+            bool hitHeader = false;
+            var items = listView.GetItemAt<QuareLin.Model.BELBELIOItem>(rect, ref hitHeader);
             Logging.logMessage("items - " + items.Count.ToString(), 2);
-            if (hitGoParent)
+            if (hitHeader)
             {
                 return;
             }
@@ -310,7 +310,7 @@ namespace QuareLin
                 mouseCaptured = TryCaptureMouse(e);
                 if (mouseCaptured)
                 {
-                    StartSelection(prevClickPos);
+                    StartSelection(clickPos);
                 }
             }
             else
@@ -408,9 +408,9 @@ namespace QuareLin
             // Rect(5,100,5,40).
             var minX = Math.Min(realStart.X, end.X);
             var minY = Math.Min(realStart.Y, end.Y);
-            var x = Math.Abs(end.X - realStart.X);
-            var y = Math.Abs(end.Y - realStart.Y);
-            var area = new Rect(minX, minY, x, y);
+            var width = Math.Abs(end.X - realStart.X);
+            var height = Math.Abs(end.Y - realStart.Y);
+            var area = new Rect(minX, minY, width, height);
             selectionRect.SelectionArea = area;
 
             // Items are measured relative to the ListView, so the area is converted from
@@ -724,8 +724,6 @@ namespace QuareLin
                     double height = -1;
                     for (int index = 0; index < itemsControl.Items.Count; ++index)
                     {
-                        ListView lvw = (ListView)this.itemsControl;
-
                         if (this.itemsControl.ItemContainerGenerator.ContainerFromIndex(index) is FrameworkElement element)
                         {
                             height = element.ActualHeight;
@@ -738,31 +736,31 @@ namespace QuareLin
                     }
                 }
 
-                var prvMoveState = false;
+                var scrolled = false;
                 if (mouse.X > scrollContent.ActualWidth)
                 {
                     scrollViewer.LineRight();
-                    prvMoveState = true;
+                    scrolled = true;
                 }
                 else if (mouse.X < 0)
                 {
                     scrollViewer.LineLeft();
-                    prvMoveState = true;
+                    scrolled = true;
                 }
                 if (mouse.Y > scrollContent.ActualHeight)
                 {
                     scrollViewer.LineDown();
-                    prvMoveState = true;
+                    scrolled = true;
                 }
                 else if (mouse.Y < 0)
                 {
                     scrollViewer.LineUp();
-                    prvMoveState = true;
+                    scrolled = true;
                 }
 
                 // The timer keeps running only while the pointer is outside the content, so
                 // scrolling stops as soon as it returns.
-                autoScroll.IsEnabled = prvMoveState;
+                autoScroll.IsEnabled = scrolled;
             }
         }
 
