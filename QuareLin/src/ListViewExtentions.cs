@@ -11,29 +11,28 @@ namespace QuareLin
         /// Obtiene el objeto o item en el área indicada
         /// </summary>
         /// <typeparam name="T"></typeparam>
-        /// <param name="listbox"></param>
+        /// <param name="listView"></param>
         /// <param name="areaOfInterest"></param>
         /// <returns></returns>
-        public static List<T> GetItemAt<T>(this ListView listbox, Rect areaOfInterest, ref bool isHeaderRef)
+        public static List<T> GetItemAt<T>(this ListView listView, Rect areaOfInterest, ref bool isHeaderRef)
         {
             var items = new List<T>();
             bool isHeader = false;
             var param = new GeometryHitTestParameters(new RectangleGeometry(areaOfInterest));
 
             //This test is designed to return all the visuals that intersect the area of interest
-            var callback = new HitTestResultCallback(x => HitTestResultBehavior.Continue);
+            var callback = new HitTestResultCallback(result => HitTestResultBehavior.Continue);
 
             //This test filter is to select only ListBoxItems
-            var filterCallback = new HitTestFilterCallback(x =>
+            var filterCallback = new HitTestFilterCallback(target =>
             {
                 // Filtering happens in the filter callback, and all descendants are still visited.
-                if (x is ListBoxItem)
+                if (target is ListBoxItem)
                 {
-                    T itm = (T)((ListBoxItem)x).Content;
-                    items.Add(itm);
+                    items.Add((T)((ListBoxItem)target).Content);
                 }
 
-                if( x is GridViewColumnHeader)
+                if( target is GridViewColumnHeader)
                 {
                     isHeader = true;
                 }
@@ -41,7 +40,7 @@ namespace QuareLin
                 return HitTestFilterBehavior.Continue;
             });
 
-            VisualTreeHelper.HitTest(listbox, filterCallback, callback, param);
+            VisualTreeHelper.HitTest(listView, filterCallback, callback, param);
 
             isHeaderRef = isHeader;
 
