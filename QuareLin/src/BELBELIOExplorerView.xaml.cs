@@ -80,7 +80,7 @@ namespace QuareLin
         /// <summary>
         /// The window that hosts this view, owner of the windows its commands open.
         /// </summary>
-        public void initAdorner(Window window)
+        public void setOwnerWindow(Window window)
         {
             ownerWindow = window;
         }

@@ -79,8 +79,8 @@ namespace QuareLin
             remoteExplorerView.init(BrowseLocation.Remote, "");
             SourceInitialized += (sender, e) =>
             {
-                localExplorerView.initAdorner(this);
-                remoteExplorerView.initAdorner(this);
+                localExplorerView.setOwnerWindow(this);
+                remoteExplorerView.setOwnerWindow(this);
             };
             SharedMemData.instance.focusedExplorerView = remoteExplorerView;
         }

@@ -15,12 +15,12 @@ namespace QuareLin
             InitializeComponent();
             remoteExplorerView.init(BELBELIO.Common.BrowseLocation.Remote, "");
             localExplorerView.init(BELBELIO.Common.BrowseLocation.Local, "");
-            // The adorners are attached once the window has its Win32 handle (SourceInitialized),
+            // The owner window is set once the window has its Win32 handle (SourceInitialized),
             // not in the constructor.
-            SourceInitialized += (x, y) =>
+            SourceInitialized += (sender, e) =>
             {
-                remoteExplorerView.initAdorner(this);
-                localExplorerView.initAdorner(this);
+                remoteExplorerView.setOwnerWindow(this);
+                localExplorerView.setOwnerWindow(this);
             };
         }
     }
