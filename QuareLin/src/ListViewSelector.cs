@@ -208,7 +208,7 @@ namespace QuareLin
                                 }
                             }
 
-                            Logging.logMessage("in drag move", 2);
+                            Logging.logMessage("in drag move", LogLevel.WARN);
                             // The first item's type decides the format for the whole payload.
                             // Remote items go through SetVirtualDragData, and local items go as
                             // FileDrop paths.
@@ -275,15 +275,15 @@ namespace QuareLin
                     }
                     catch (Exception ex)
                     {
-                        Logging.logMessage(ex.Message, 2);
+                        Logging.logMessage(ex.Message, LogLevel.WARN);
                     }
                 }        
             }
 
             Point clickPos = e.GetPosition(listView);
 
-            Logging.logMessage("x : " + clickPos.X.ToString() + "  y : " + clickPos.Y.ToString(), 2);
-            Logging.logMessage("x : " + scrollContent.ActualWidth.ToString() + "  y : " + scrollContent.ActualHeight.ToString(), 2);
+            Logging.logMessage("x : " + clickPos.X.ToString() + "  y : " + clickPos.Y.ToString(), LogLevel.WARN);
+            Logging.logMessage("x : " + scrollContent.ActualWidth.ToString() + "  y : " + scrollContent.ActualHeight.ToString(), LogLevel.WARN);
             
 
             // Presses outside the content area, such as on the scrollbars, are left to the
@@ -299,7 +299,7 @@ namespace QuareLin
             Rect rect = new Rect(clickPos.X, clickPos.Y, 1, 1);
             bool hitHeader = false;
             var items = listView.GetItemAt<QuareLin.Model.BELBELIOItem>(rect, ref hitHeader);
-            Logging.logMessage("items - " + items.Count.ToString(), 2);
+            Logging.logMessage("items - " + items.Count.ToString(), LogLevel.WARN);
             if (hitHeader)
             {
                 return;
