@@ -102,9 +102,9 @@ namespace QuareLin
         private void Application_DispatcherUnhandledException(object sender, System.Windows.Threading.DispatcherUnhandledExceptionEventArgs e)
         {
             string filename = $@".\exception_{DateTime.Now.ToString("yyyyMMddHHmmss")}.txt";
-            using (System.IO.StreamWriter s = new System.IO.StreamWriter(filename))
+            using (System.IO.StreamWriter writer = new System.IO.StreamWriter(filename))
             {
-                s.WriteLine("app.xmal.cs : \n" + e.Exception);
+                writer.WriteLine("app.xmal.cs : \n" + e.Exception);
             }
 
             MessageBox.Show($"실행 중 오류가 발생했습니다.[{filename}]"); 

@@ -201,11 +201,11 @@ namespace QuareLin
 					{
 						SharedObject.instance.CurrentSession = response.session;
 
-						string currentSesionJson = JsonConvert.SerializeObject(response.session);
-						SharedObject.instance.SetProtectedString("SESSION_INFO", currentSesionJson);
+						string storedJson = JsonConvert.SerializeObject(response.session);
+						SharedObject.instance.SetProtectedString("SESSION_INFO", storedJson);
 
-						currentSesionJson = JsonConvert.SerializeObject(CurrentUser);
-						SharedObject.instance.SetProtectedString("LAST_LOGIN_USER_INFO", currentSesionJson);
+						storedJson = JsonConvert.SerializeObject(CurrentUser);
+						SharedObject.instance.SetProtectedString("LAST_LOGIN_USER_INFO", storedJson);
 					}
 
 					SharedObject.instance.CurrentUser = CurrentUser;
@@ -213,9 +213,9 @@ namespace QuareLin
                     //Change Password 만료 
                     if(response.passwordChangeYn == "Y")
                     {
-                        PasswordChangeInformationView passChnageInfoView = new PasswordChangeInformationView();
+                        PasswordChangeInformationView passwordChangeInfoView = new PasswordChangeInformationView();
                         // Modal, so callback(true) runs only after this dialog closes.
-                        passChnageInfoView.ShowDialog();
+                        passwordChangeInfoView.ShowDialog();
                     }
 
 

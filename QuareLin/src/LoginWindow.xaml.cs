@@ -132,11 +132,11 @@ namespace QuareLin
 
         private void ResetPopUp()
         {
-            double off = Popup.HorizontalOffset;
+            double offset = Popup.HorizontalOffset;
             // Moving the offset by 1 and back forces the Popup to recompute its placement.
             // Assigning the same value alone would not count as a change.
-            this.Popup.HorizontalOffset = off + 1;
-            this.Popup.HorizontalOffset = off;
+            this.Popup.HorizontalOffset = offset + 1;
+            this.Popup.HorizontalOffset = offset;
         }
 
 

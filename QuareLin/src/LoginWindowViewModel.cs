@@ -262,8 +262,8 @@ namespace QuareLin
             // The main window is shown before the login window closes, so at least one window is
             // open at all times. This matters if the application shuts down when its last window
             // closes.
-            MainExplorerWindow win = new MainExplorerWindow();
-            win.Show();
+            MainExplorerWindow mainWindow = new MainExplorerWindow();
+            mainWindow.Show();
             if (WindowUtils.IsOpen(window))
             {
                 window.Close();
@@ -332,9 +332,9 @@ namespace QuareLin
             string favorites = SharedObject.instance.GetProtectedString("SETTING_FAVORITE_IDS", "");
             if (favorites.Length > 0)
             {
-                System.Collections.Generic.List<LoginInfo> lst =
+                System.Collections.Generic.List<LoginInfo> favoriteList =
                     Newtonsoft.Json.JsonConvert.DeserializeObject<System.Collections.Generic.List<LoginInfo>>(favorites);
-                foreach (LoginInfo item in lst)
+                foreach (LoginInfo item in favoriteList)
                 {
                     loginInfoItems.Add(item.UserName);
                 }

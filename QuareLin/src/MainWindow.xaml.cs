@@ -124,8 +124,8 @@ namespace QuareLin
                         MessageBox.Show(response.message);
                         return;
                     }
-                    User _user = response.user;
-                    MessageBox.Show(_user.name + "외 " + _user.users.Count.ToString() + "명");
+                    User user = response.user;
+                    MessageBox.Show(user.name + "외 " + user.users.Count.ToString() + "명");
                 }, (msg) => {
                     MessageBox.Show(msg);
                 });

@@ -23,12 +23,12 @@ namespace QuareLin
         /// </summary>
         public static void OpenSettingWindow(LoginWindowViewModel loginModel = null,int selectedTab = 0)
         {
-            SettingWindow m = new SettingWindow();
-            var vm = (SettingWindowViewModel)m.DataContext;
+            SettingWindow settingWindow = new SettingWindow();
+            var vm = (SettingWindowViewModel)settingWindow.DataContext;
             // SelectedTab is bound to the TabControl's SelectedIndex, so 1 opens the second tab.
             vm.SelectedTab = selectedTab;
             vm.loginModel = loginModel;
-            m.ShowDialog();
+            settingWindow.ShowDialog();
         }
     }
 }

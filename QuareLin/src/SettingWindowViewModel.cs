@@ -190,11 +190,11 @@ namespace QuareLin
             this.defaultHomeDirectory = BELBELIO.Common.SharedObject.instance.GetString("SETTING_DEFAULT_HOME_DIRECTORY", "");
 
             // The list is stored as protected JSON; an empty string means no ids are saved.
-            string _userdIds = BELBELIO.Common.SharedObject.instance.GetProtectedString("SETTING_FAVORITE_IDS", "");
-            if (_userdIds.Length > 0)
+            string favoriteIdsJson = BELBELIO.Common.SharedObject.instance.GetProtectedString("SETTING_FAVORITE_IDS", "");
+            if (favoriteIdsJson.Length > 0)
             {
-                List<LoginInfo> _userdInfos = JsonConvert.DeserializeObject<List<LoginInfo>>(_userdIds);
-                foreach (LoginInfo loginInfo in _userdInfos)
+                List<LoginInfo> favoriteInfos = JsonConvert.DeserializeObject<List<LoginInfo>>(favoriteIdsJson);
+                foreach (LoginInfo loginInfo in favoriteInfos)
                 {
                     this.loginInfoItems.Add(loginInfo);
                 }
@@ -208,10 +208,10 @@ namespace QuareLin
         private void saveFavoriteID()
         {
             string ids = "";
-            List<LoginInfo> _favor_Ids = new List<LoginInfo>(this.loginInfoItems);
-            if (_favor_Ids.Count > 0)
+            List<LoginInfo> favoriteIds = new List<LoginInfo>(this.loginInfoItems);
+            if (favoriteIds.Count > 0)
             {
-                ids = JsonConvert.SerializeObject(_favor_Ids);
+                ids = JsonConvert.SerializeObject(favoriteIds);
             }
 
             BELBELIO.Common.SharedObject.instance.SetProtectedString("SETTING_FAVORITE_IDS", ids);
@@ -223,17 +223,17 @@ namespace QuareLin
             {
                 if(null != loginInfo)
                 {
-                    bool isInclueExist = false;
+                    bool alreadyExists = false;
                     // Duplicates are matched on UserName with ordinal, case-sensitive string
                     // equality, so "abc" and "ABC" are both accepted.
                     foreach (LoginInfo user in this.loginInfoItems.ToList())
                     {
                         if (user.UserName == loginInfo.UserName)
                         {
-                            isInclueExist = true;
+                            alreadyExists = true;
                         }
                     }
-                    if (false == isInclueExist)
+                    if (false == alreadyExists)
                     {
                         this.loginInfoItems.Add(loginInfo);
                         this.saveFavoriteID();
