@@ -121,7 +121,7 @@ namespace QuareLin
             this.clickListCommand = new RelayCommand(toggleListView);
             this.SettingButtonCommand = new RelayCommand(DoOpenSetting);
             this.FindAccountButtonCommand = new RelayCommand(DoShowFindAccount);
-            this.UsageButtonCommand = new RelayCommand(DoShowUsage);
+            this.UsageButtonCommand = new RelayCommand(DoShowFindPassword);
             this.GoHomeButtonCommand = new RelayCommand(DoShowHome);
             this.FavoriteIDButtonCommand = new RelayCommand(DoShowRegisterIds);
             this.UseAutoLoginButtonCommand = new RelayCommand(DoUseAutoLogin);
@@ -305,7 +305,7 @@ namespace QuareLin
             openWebBrowser("https://portal.example/forgot/id");
         }
 
-        private void DoShowUsage(object obj)
+        private void DoShowFindPassword(object obj)
         {
             openWebBrowser("https://portal.example/forgot/password");
         }

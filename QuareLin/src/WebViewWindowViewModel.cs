@@ -5,11 +5,11 @@ namespace QuareLin
 	class WebViewWindowViewModel : ViewModelBase
 	{
 		string _url = null;
-		RelayCommand _commond;
+		RelayCommand _command;
 
 		public WebViewWindowViewModel()
 		{
-			_commond = new RelayCommand(LaunchGoogle);
+			_command = new RelayCommand(LaunchGoogle);
 		}
 
 		private void LaunchGoogle(object obj)
