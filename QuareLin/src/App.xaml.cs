@@ -44,7 +44,7 @@ namespace QuareLin
                 .AddUserName()
                 .ToString();
 
-            Logging.logMessage("device id = " + deviceId,2);
+            Logging.logMessage("device id = " + deviceId,LogLevel.WARN);
 
             SharedObject sharedObject= BELBELIO.Common.SharedObject.instance;
             // The id is the first 32 characters, a comma, and the last 16 characters. For a

@@ -166,7 +166,7 @@ namespace QuareLin
                 IsDropDownOpen = !IsDropDownOpen;
             }
             _toggleButtonClicked = !_toggleButtonClicked;
-            Logging.logMessage("IsDropDown Open ? " + (IsDropDownOpen ? "OPEN" : "CLOSE"), 2);
+            Logging.logMessage("IsDropDown Open ? " + (IsDropDownOpen ? "OPEN" : "CLOSE"), LogLevel.WARN);
         }
 
         /// <summary>

@@ -354,7 +354,7 @@ namespace QuareLin
                 // The Win32 wrapper makes the WPF window the owner, so the folder dialog is modal
                 // to it.
                 var result = folderDialog.ShowDialog(BELBELIO.Common.WPFExtensions.GetIWin32Window(window));
-                Logging.logMessage("result === " + result.ToString(),2);
+                Logging.logMessage("result === " + result.ToString(),LogLevel.WARN);
                 if (result == System.Windows.Forms.DialogResult.OK)
                 {
                     string path = folderDialog.SelectedPath;
