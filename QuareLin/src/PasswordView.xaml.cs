@@ -25,7 +25,6 @@ namespace QuareLin
         public static void OpenPasswordViewView()
         {
             var passwordView = new PasswordView();
-            var viewModel = (PasswordViewViewModel)passwordView.DataContext;
             passwordView.ShowDialog();
         }
         

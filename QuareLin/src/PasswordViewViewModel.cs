@@ -30,8 +30,8 @@ namespace QuareLin
 
         public PasswordViewViewModel()
         {
-            ConfirmCommand = new RelayCommand(new Action<object>(DoCheckPassword));
-            CancelCommand = new RelayCommand(new Action<object>(DoCancel));
+            ConfirmCommand = new RelayCommand(DoCheckPassword);
+            CancelCommand = new RelayCommand(DoCancel);
         }
 
         public void DoCheckPassword(object obj)
