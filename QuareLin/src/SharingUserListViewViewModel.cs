@@ -16,7 +16,7 @@ namespace QuareLin {
     /// </summary>
     class SharingUserListViewViewModel : ViewModelBase
     {
-        private string _viewTitle;
+        private string _folderName;
         private bool _checkAll;
 
         public string shareUserId { get; set; }
@@ -34,11 +34,11 @@ namespace QuareLin {
         {
             get
             {
-                return this._viewTitle;
+                return this._folderName;
             }
             set
             {
-                this._viewTitle = value;
+                this._folderName = value;
                 this.NotifyPropertyChanged("folderName");
             }
         }
