@@ -141,13 +141,13 @@ namespace QuareLin {
 
             // Root node for the folder tree, loaded immediately and expanded only if the server
             // returns child folders.
-            BELBELIO.Net.FolderItem item1 = new BELBELIO.Net.FolderItem {
+            BELBELIO.Net.FolderItem rootFolder = new BELBELIO.Net.FolderItem {
                 name = "Home",
                 type = "D",
                 id = 0,
                 path = "/"
             };
-            Model.RemoteItem remoteItem = new Model.RemoteItem(null, item1, true, BELBELIO.Common.DisplayType.List, false);
+            Model.RemoteItem remoteItem = new Model.RemoteItem(null, rootFolder, true, BELBELIO.Common.DisplayType.List, false);
             remoteItem.ResetChildren(true);
 
             backupTreeViewItems.Add(remoteItem);

@@ -22,10 +22,10 @@ namespace QuareLin
         /// </summary>
         public static void OpenFileInfoView(RemoteItem item)
         {
-            var aboutView = new FileInfoView();
-            var viewModel = (FileInfoViewViewModel)aboutView.DataContext;
+            var fileInfoView = new FileInfoView();
+            var viewModel = (FileInfoViewViewModel)fileInfoView.DataContext;
             viewModel.requestTags(item);
-            aboutView.ShowDialog();
+            fileInfoView.ShowDialog();
         }
     }
 }

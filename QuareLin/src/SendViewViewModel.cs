@@ -76,26 +76,26 @@ namespace QuareLin
                 if (items.Count > 0)
                 {
                     myFolders.ResetChildren(false);
-                    foreach (RemoteItem i in items)
+                    foreach (RemoteItem item in items)
                     {
-                        if (i.isDirectory())
+                        if (item.isDirectory())
                         {
-                            i.ResetChildren(true);
+                            item.ResetChildren(true);
                         }
-                        RemoteItem.RemoteFolderType remoteItemType = i.getFolderType();
+                        RemoteItem.RemoteFolderType remoteItemType = item.getFolderType();
                         if (remoteItemType == RemoteItem.RemoteFolderType.guest)
                         {
                             // Only the first guest folder becomes the second tree root; any later
                             // guest folders are skipped.
                             if (sharedFolders == null)
                             {
-                                sharedFolders = i;
+                                sharedFolders = item;
                                 treeViewItems.Add(sharedFolders);
                             }
                         }
                         else if (remoteItemType == RemoteItem.RemoteFolderType.myFolder)
                         {
-                            myFolders.Add(i);
+                            myFolders.Add(item);
                         }
                     }
                     // When the request returns no folders, the home node keeps its placeholder

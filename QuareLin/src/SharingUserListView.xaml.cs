@@ -21,10 +21,10 @@ namespace QuareLin
         /// </summary>
         public static void OpenSharingUserListView(RemoteItem item, Action<bool> reloadHandler = null)
         {
-            SharingUserListView m = new SharingUserListView();
-            m.Show();
+            SharingUserListView view = new SharingUserListView();
+            view.Show();
 
-            var vm = (SharingUserListViewViewModel)m.DataContext;
+            var vm = (SharingUserListViewViewModel)view.DataContext;
             vm.folderManagementNumber = item.managedNumber();
             vm.folderOwnerId = item.EncryptedOwnerId();
             vm.folderName = item.Name;

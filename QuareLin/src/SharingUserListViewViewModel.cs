@@ -298,9 +298,9 @@ namespace QuareLin {
 
                     foreach (string role in user.roles)
                     {
-                        ShareMembersModifyRequest.FolderCnrsRole authcd = new ShareMembersModifyRequest.FolderCnrsRole();
-                        authcd.cnrsAuthorCode = role;
-                        permission.folderCnrsRoles.Add(authcd);
+                        ShareMembersModifyRequest.FolderCnrsRole cnrsRole = new ShareMembersModifyRequest.FolderCnrsRole();
+                        cnrsRole.cnrsAuthorCode = role;
+                        permission.folderCnrsRoles.Add(cnrsRole);
                     }
 
                     permissions.Add(permission);

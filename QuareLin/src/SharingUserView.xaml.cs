@@ -17,15 +17,15 @@ namespace QuareLin
         }
 
         /// <summary>
-        /// Non-modal; added permissions are handed back through the users callback.
+        /// Non-modal; added permissions are handed back through the addSharedUsers callback.
         /// </summary>
-        public static  void OpenSharingUserView(int sharedCount, List<string> folderPermissions, long folderMgmtNo, string folderOwnerId,  Action<List<FolderUserPermission>> users)
+        public static  void OpenSharingUserView(int sharedCount, List<string> folderPermissions, long folderMgmtNo, string folderOwnerId,  Action<List<FolderUserPermission>> addSharedUsers)
         {
             SharingUserView sv = new SharingUserView();
             sv.Show();
 
             var vm = (SharingUserViewViewModel)sv.DataContext;
-            vm.addSharedUsers = users;
+            vm.addSharedUsers = addSharedUsers;
             vm.basicFolderPermissions = folderPermissions;
             vm.folderManagementNo = folderMgmtNo;
             vm.folderOwnerId = folderOwnerId;
