@@ -214,13 +214,11 @@ namespace QuareLin {
                         doReloadWindow(true);
                     }
                     // The command parameter must be this window, or Close throws.
-                    Window dataBackupView = obj as Window;
-                    dataBackupView.Close();
+                    (obj as Window).Close();
 
                 } else {
                     backupProcessing = false;
-                    var code = Convert.ToInt32(response.code);
-                    showAlert(code, response.message);
+                    showAlert(Convert.ToInt32(response.code), response.message);
                 }
             }, (String failure) => {
                 backupProcessing = false;
@@ -238,8 +236,7 @@ namespace QuareLin {
                 doReloadWindow(false);
             }
 
-            Window dataBackupView = obj as Window;
-            dataBackupView.Close();
+            (obj as Window).Close();
 
 
         }

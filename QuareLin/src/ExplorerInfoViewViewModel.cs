@@ -37,8 +37,7 @@ namespace QuareLin
 
         private void DoClose(object obj)
         {
-            Window win = obj as Window;
-            win.Close();
+            (obj as Window).Close();
         }
         
     }

@@ -271,10 +271,7 @@ namespace QuareLin
                         }
                         // Joined with ", ", e.g. tags "a" and "b" show as "a, b". The save path
                         // splits on ',' and trims, so the same text reads back as the same tags.
-                        String fileTags = String.Join(", ", viewModelTags.ToArray());
-                        // The local variable shadows the property, so this. is needed to update
-                        // the bound value.
-                        this.fileTags = fileTags;
+                        this.fileTags = String.Join(", ", viewModelTags.ToArray());
                         
                     }
                     else

@@ -141,10 +141,9 @@ namespace QuareLin
                     {
                         if (response.isSuccess())
                         {
-                            String memo = response.folder.memo;
                             // Setting the property updates the bound text box. A null memo keeps
                             // folderMemo null, so saving does nothing until the user types.
-                            folderMemo = memo;
+                            folderMemo = response.folder.memo;
                         }
                         else
                         {
@@ -167,8 +166,7 @@ namespace QuareLin
                     {
                         if (response.isSuccess())
                         {
-                            String memo = response.file.memo;
-                            folderMemo = memo;
+                            folderMemo = response.file.memo;
                         }
                         else
                         {

@@ -252,7 +252,7 @@ namespace QuareLin {
             },
             delegate (string failure)
             {
-                this.showAlert((string)null, failure);
+                this.showAlert(null, failure);
             });
         }
         /// <summary>
