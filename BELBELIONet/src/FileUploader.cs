@@ -17,7 +17,7 @@ namespace BELBELIO.Net
         /// </summary>
         public static string PostMultipart(string url, Dictionary<string, object> headers, Dictionary<string, object> parameters)
         {
-            Logging.logMessage(url, 2);
+            Logging.logMessage(url, LogLevel.WARN);
             // The boundary comes from the current tick count in hex, so it differs on every call.
             // It is 27 dashes followed by those hex digits.
             string formDataBoundary = "---------------------------" + DateTime.Now.Ticks.ToString("x");
@@ -67,7 +67,7 @@ namespace BELBELIO.Net
                             // either one changes the header.
                             string form = "Content-Disposition: form-data; name=\"" + pairs.Key + "\"; filename=\"" + file.Name + "\"\r\nContent-Type: " + file.ContentType + "\r\n\r\n";
                             byte[] formitembytes = System.Text.Encoding.UTF8.GetBytes(form);
-                            Logging.logMessage(form, 2);
+                            Logging.logMessage(form, LogLevel.WARN);
                             rs.Write(formitembytes, 0, formitembytes.Length);
 
                             // A 32 KB buffer lets large files be copied in chunks instead of being
@@ -107,7 +107,7 @@ namespace BELBELIO.Net
                             string form = "Content-Disposition: form-data; name=\"" + pairs.Key + "\"\r\n\r\n" + pairs.Value;
                             byte[] formitembytes = System.Text.Encoding.UTF8.GetBytes(form);
                             rs.Write(formitembytes, 0, formitembytes.Length);
-                            Logging.logMessage(form, 2);
+                            Logging.logMessage(form, LogLevel.WARN);
                         }
                     };
 

@@ -31,11 +31,6 @@ namespace BELBELIO.Common
             write(message, LogLevel.DEBUG.ToString());
         }
 
-        public static void logMessage(string message, int level)
-        {
-            write(message, ((LogLevel)level).ToString());
-        }
-
         public static void logMessage(string message, LogLevel level)
         {
             write(message, level.ToString());

@@ -153,7 +153,7 @@ namespace QuareLin {
             backupTreeViewItems.Add(remoteItem);
 
 
-           Logging.logMessage( "-----" + remoteItem.IsExpanded.ToString(), 2);
+           Logging.logMessage( "-----" + remoteItem.IsExpanded.ToString(), LogLevel.WARN);
            
             loadBackupFolders(remoteItem);
 
@@ -264,10 +264,10 @@ namespace QuareLin {
         Model.RemoteItem targetFolder;
         private void ExcecuteSelectedFolderChangedCommand(object obj) {
 
-            Logging.logMessage("ExcecuteSelectedFolderChangedCommand", 2);
+            Logging.logMessage("ExcecuteSelectedFolderChangedCommand", LogLevel.WARN);
             Model.RemoteItem item = obj as Model.RemoteItem;
 
-            Logging.logMessage("Name : " + item.Name, 2);
+            Logging.logMessage("Name : " + item.Name, LogLevel.WARN);
 
             
 

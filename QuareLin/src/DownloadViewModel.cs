@@ -309,7 +309,7 @@ namespace QuareLin
 
         ~DownloadViewModel()
         {
-            Logging.logMessage("Destroy DownloadViewModel", 2);
+            Logging.logMessage("Destroy DownloadViewModel", LogLevel.WARN);
             try
             {
                 this.appendingDownloadList.Clear();
@@ -407,7 +407,7 @@ namespace QuareLin
             // item, and its siblings go on.
             if (!isValidItemName(file.Name) || !isValidItemName(downloader.fileName))
             {
-                Logging.logMessage(string.Format("Skip item with invalid name = {0}", file.Name), 2);
+                Logging.logMessage(string.Format("Skip item with invalid name = {0}", file.Name), LogLevel.WARN);
                 return true;
             }
             if (file.isDirectory())
@@ -454,7 +454,7 @@ namespace QuareLin
                         return false;
                     }
                 }
-                Logging.logMessage("-================>" + downloader.fileName + " ===== " + downloader.fileName, 2);
+                Logging.logMessage("-================>" + downloader.fileName + " ===== " + downloader.fileName, LogLevel.WARN);
             }
             if (parent == null)
             {
@@ -598,7 +598,7 @@ namespace QuareLin
         protected bool checkLocalDiskSpace(Downloader downloader)
         {
             string savePath = downloader.savePath;
-            Logging.logMessage(string.Format("content path = {0}", savePath), 2);
+            Logging.logMessage(string.Format("content path = {0}", savePath), LogLevel.WARN);
             DriveInfo driveInfo = new DriveInfo(savePath);
             return driveInfo.AvailableFreeSpace >= downloader.size;
         }
@@ -875,7 +875,7 @@ namespace QuareLin
         {
             if (e.ResumeSupported)
             {
-                Logging.logMessage("Resume supported", 2);
+                Logging.logMessage("Resume supported", LogLevel.WARN);
             }
         }
 
@@ -919,12 +919,12 @@ namespace QuareLin
             }
             if (e.Equals(EventArgs.Empty))
             {
-                Logging.logMessage("Download completed!", 2);
+                Logging.logMessage("Download completed!", LogLevel.WARN);
                 this._completedDownloadSize += this._currentDownloadFile.size;
             }
             else
             {
-                Logging.logMessage("Download has been canceled.", 2);
+                Logging.logMessage("Download has been canceled.", LogLevel.WARN);
                 ErrorEventArgs errorEventArgs = e as ErrorEventArgs;
                 if (errorEventArgs.Code != -99)
                 {
@@ -975,7 +975,7 @@ namespace QuareLin
                     // thread may clear it too.
                     Downloader currentDownloadFile = this._currentDownloadFile;
                     this.removeAllItems();
-                    Logging.logMessage("Close Child Window", 2);
+                    Logging.logMessage("Close Child Window", LogLevel.WARN);
                     if (currentDownloadFile != null)
                     {
                         currentDownloadFile.StopDownload();
@@ -994,7 +994,7 @@ namespace QuareLin
                         }
                         catch (Exception ex)
                         {
-                            Logging.logMessage(ex.Message, 2);
+                            Logging.logMessage(ex.Message, LogLevel.WARN);
                         }
                     }
                     if (this.reloadHandler != null)

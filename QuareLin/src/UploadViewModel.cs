@@ -456,7 +456,7 @@ namespace QuareLin
                 {
                     // startUpload reports its own failures through Completed; this catches the
                     // rest (a missing upload URL, for example) so the queue still goes on.
-                    Logging.logMessage(ex.Message, 2);
+                    Logging.logMessage(ex.Message, LogLevel.WARN);
                     uploader.state = TransferState.Error;
                     Completed(uploader, new ErrorEventArgs() { Message = ex.Message, Code = -100 });
                 }
@@ -534,12 +534,12 @@ namespace QuareLin
         {
             if (e.Equals(EventArgs.Empty))
             {
-                Logging.logMessage("Upload completed!", 2);
+                Logging.logMessage("Upload completed!", LogLevel.WARN);
                 _completedUploadSize += ((Uploader)sender).size;
             }
             else
             {
-                Logging.logMessage("Upload has been canceled.", 2);
+                Logging.logMessage("Upload has been canceled.", LogLevel.WARN);
                 ErrorEventArgs errorEventArgs = e as ErrorEventArgs;
                 if (errorEventArgs != null && errorEventArgs.Code != -99 && !isStopped)
                 {
@@ -577,7 +577,7 @@ namespace QuareLin
                 MessageBoxResult messageBoxResult = BELBELIOMessageBox.Show("Alert", "전송을 취소하시겠습니까?", MessageBoxButton.OKCancel, MessageBoxImage.Exclamation);
                 if (messageBoxResult == MessageBoxResult.OK)
                 {
-                    Logging.logMessage("Close Child Window", 2);
+                    Logging.logMessage("Close Child Window", LogLevel.WARN);
                     isStopped = true;
                     uploadStatus = TRANSFER_STATUS.COMPLETED;
                     _currentUploadFile?.StopUpload();

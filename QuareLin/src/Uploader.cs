@@ -49,7 +49,7 @@ namespace QuareLin
 
         ~Uploader()
         {
-            Logging.logMessage("Destroy Uploader for : " + realFileName, 2);
+            Logging.logMessage("Destroy Uploader for : " + realFileName, LogLevel.WARN);
             GC.SuppressFinalize(this);
         }
 
@@ -241,7 +241,7 @@ namespace QuareLin
             set
             {
       
-                Logging.logMessage("folder path : " + this.currentFolder.Path, 2);
+                Logging.logMessage("folder path : " + this.currentFolder.Path, LogLevel.WARN);
                 this.currentFolder.setManagedNumber(value);
             }
         }
@@ -314,7 +314,7 @@ namespace QuareLin
             {
                 param.Add("fileManagementNumber", uploadFileInfo.fileManagementNumber);
                 param.Add("fileOwnerId", $"{uploadFileInfo.fileEncOwnerId}");
-                Logging.logMessage("===fileManagementNumber " + uploadFileInfo.fileManagementNumber, 2);
+                Logging.logMessage("===fileManagementNumber " + uploadFileInfo.fileManagementNumber, LogLevel.WARN);
             }
 
             FormFile formFile = new FormFile()
@@ -453,7 +453,7 @@ namespace QuareLin
         private string PostMultipart(string url, Dictionary<string, object> headers, Dictionary<string, object> parameters)
         {
 
-            Logging.logMessage(url, 2);
+            Logging.logMessage(url, LogLevel.WARN);
 
             // These ServicePointManager settings are process-wide and affect every other request
             // the app makes.
@@ -528,7 +528,7 @@ namespace QuareLin
                                     string header = $"Content-Disposition: form-data; name=\"{param.Key}\"; filename=\"{HttpUtility.UrlEncode(formFile.Name, Encoding.UTF8)}\"\r\n" + $"Content-Type: {formFile.ContentType}\r\n\r\n";
 
                                     var headerbytes = Encoding.UTF8.GetBytes(header);
-                                    Logging.logMessage(header, 2);
+                                    Logging.logMessage(header, LogLevel.WARN);
 
                                     requestStream.Write(headerbytes, 0, headerbytes.Length);
 
@@ -592,7 +592,7 @@ namespace QuareLin
                     }
                     catch (IOException ioe) // 파일을 찾을 수 없는 경우
                     {
-                        Logging.logMessage(realFileName + "===============" + ioe.Message, 2);
+                        Logging.logMessage(realFileName + "===============" + ioe.Message, LogLevel.WARN);
                         state = BELBELIO.Common.TransferState.Error;
                         Completed(this, new ErrorEventArgs() { Message = ioe.Message, Code = -100 });
                         return null;
@@ -622,7 +622,7 @@ namespace QuareLin
                 }
                 catch (Exception e)
                 {
-                    Logging.logMessage(realFileName + "===============" + e.Message, 2);
+                    Logging.logMessage(realFileName + "===============" + e.Message, LogLevel.WARN);
                     state = BELBELIO.Common.TransferState.Error;
                     Completed(this, new ErrorEventArgs() { Message = e.Message, Code = -99 });
                 }
@@ -630,7 +630,7 @@ namespace QuareLin
             }
             catch (WebException e) // 사용자로부터 서버 접근 거부
             {
-                Logging.logMessage(realFileName + "===============" + e.Message, 2);
+                Logging.logMessage(realFileName + "===============" + e.Message, LogLevel.WARN);
                 state = BELBELIO.Common.TransferState.Error;
                 Completed(this, new ErrorEventArgs() { Message = e.Message, Code = -100 });
                 return null;

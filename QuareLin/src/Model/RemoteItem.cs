@@ -127,7 +127,7 @@ namespace QuareLin.Model
             }
             catch (Exception e)
             {
-                Logging.logMessage("exception : " + e.Message, 2);
+                Logging.logMessage("exception : " + e.Message, LogLevel.WARN);
             }
         }
 
@@ -153,7 +153,7 @@ namespace QuareLin.Model
             if (folderItem.type == "D" && directoryOnly == true) addDirectoryDict(this);
             
             try { loadFileInfo(path); }
-            catch (Exception error) { Logging.logMessage(error.ToString(), 2); }
+            catch (Exception error) { Logging.logMessage(error.ToString(), LogLevel.WARN); }
 
             this.isHidden = isHidden;
         }
@@ -179,7 +179,7 @@ namespace QuareLin.Model
             if (folderItem.type == "D" && directoryOnly == true) addDirectoryDict(this);
             
             try { loadFileInfo(path); }
-            catch (Exception e) { Logging.logMessage(e.ToString(), 2); }
+            catch (Exception e) { Logging.logMessage(e.ToString(), LogLevel.WARN); }
         }
 
         protected void loadSHFileInfo(String path)
