@@ -303,8 +303,8 @@ namespace QuareLin
         {
             this.ProcessNextItem += this.StartNext;
 
-            this.ClearCommand = new RelayCommand(new Action<object>(this.DoClearJobs));
-            this.CloseButtonCommand = new RelayCommand(new Action<object>(this.closeDownloadWindow));
+            this.ClearCommand = new RelayCommand(this.DoClearJobs);
+            this.CloseButtonCommand = new RelayCommand(this.closeDownloadWindow);
         }
 
         ~DownloadViewModel()

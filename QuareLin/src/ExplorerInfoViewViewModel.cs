@@ -32,7 +32,7 @@ namespace QuareLin
 
         public ExplorerInfoViewViewModel()
         {
-            CloseCommand = new RelayCommand(new Action<object>(DoClose));
+            CloseCommand = new RelayCommand(DoClose);
         }
 
         private void DoClose(object obj)

@@ -92,7 +92,7 @@ namespace QuareLin
         public FileInfoViewViewModel()
         {
 
-            SaveCommand = new RelayCommand(new Action<object>(DoSaveTags));
+            SaveCommand = new RelayCommand(DoSaveTags);
         }
 
 

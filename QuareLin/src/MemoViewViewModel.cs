@@ -39,7 +39,7 @@ namespace QuareLin
 
         public MemoViewViewModel()
         {
-            saveCommand = new RelayCommand(new Action<object>(DoSaveMemo));
+            saveCommand = new RelayCommand(DoSaveMemo);
         }
 
         private void DoSaveMemo(object obj)

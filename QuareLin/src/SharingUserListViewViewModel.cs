@@ -68,9 +68,9 @@ namespace QuareLin {
         public bool isOpenByOwner;
         public SharingUserListViewViewModel()
         {
-            this.ConfirmCommand = new RelayCommand(new Action<object>(this.DoSharingApply));
-            this.DeleteCommand = new RelayCommand(new Action<object>(this.DoDelete));
-            this.AddUserCommand = new RelayCommand(new Action<object>(DoAddUser));
+            this.ConfirmCommand = new RelayCommand(this.DoSharingApply);
+            this.DeleteCommand = new RelayCommand(this.DoDelete);
+            this.AddUserCommand = new RelayCommand(DoAddUser);
         }
 
         public void LoadSharedUsers(RemoteItem item)

@@ -36,9 +36,9 @@ namespace QuareLin {
         }
         public SharingUserViewViewModel()
         {
-            this.ConfirmCommand = new RelayCommand(new Action<object>(this.DoSharingSettingView));
-            this.CancelCommand = new RelayCommand(new Action<object>(this.DoCancel));
-            this.findCommand = new RelayCommand(new Action<object>(this.DoFindAccount));
+            this.ConfirmCommand = new RelayCommand(this.DoSharingSettingView);
+            this.CancelCommand = new RelayCommand(this.DoCancel);
+            this.findCommand = new RelayCommand(this.DoFindAccount);
         }
 
         private void DoSharingSettingView(object obj)
