@@ -111,7 +111,7 @@ namespace BELBELIO.Net
                     return this.requestDeleteSync<Response>(additionalHeaders);
             }
 
-            return default(Response); ;
+            return default(Response);
         }
 
         /// <summary>

@@ -69,7 +69,7 @@ namespace QuareLin {
         /// </summary>
         private void DoShowBackup(object obj) {
 
-            String URL = String.Format("{0}/backups", "https://portal.example"); ;
+            String URL = String.Format("{0}/backups", "https://portal.example");
             Dictionary<string, object> parameters = new Dictionary<string, object>();
             parameters.Add("ssoSessionId", BELBELIO.Net.HttpClient.sessionId());
 
