@@ -46,11 +46,11 @@ namespace BELBELIO.Net
             [StringValue("세션 만료시간까지 24시간 이내로 남았을 경우에만 연장요청이 가능합니다.")]
             failHold = 11006,                
             [StringValue("회원 정보가 존재하지 않습니다")]
-            notDumy = 11007,                 
+            failInvalidUser = 11007,                 
             [StringValue("DUMY SESSION이 아닙니다.")]
-            dummySessionUseNot = 11008,      
+            notDumy = 11008,      
             [StringValue("DUMY SESSION은 사용할수 없습니다")]
-            failInvalidUser = 11009,         
+            dummySessionUseNot = 11009,         
             [StringValue("세션 만료일이 종료 되었습니다")]
             expireEnd = 11010,               
             [StringValue("세션 정보에 USID가 존재 하지 않습니다")]
